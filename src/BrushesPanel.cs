@@ -90,6 +90,16 @@ public class BrushesPanel : BaseGazePanel
 	}
 
 	/// <summary>
+	/// Runs after every Awake, so the catalog and the pointer are ready: the buttons are built and
+	/// the pointer gets its first brush.
+	/// </summary>
+	void Start()
+	{
+		BuildButtonsFromBrushes();
+		ResetBrushType();
+	}
+
+	/// <summary>
 	/// Recurses through active children only, so inactive subtrees are skipped. If several exist,
 	/// the last BrushButtonSlider or BrushCategorySlider found is kept.
 	/// </summary>

@@ -396,12 +396,9 @@ public class SketchMemoryScript : MonoBehaviour
 					iCurObject = m_ImportedStrokes[m_ActiveDrawingStroke].m_ObjectIndex;
 					iNumQuadsInStroke = m_ImportedStrokes[m_ActiveDrawingStroke].m_NumQuads;
 					
-					if (m_ImportedObjects[iCurObject].m_ValidObject)
-					{
-						vCurVertices = m_ImportedObjects[iCurObject].m_Vertices;
-						vCurNormals = m_ImportedObjects[iCurObject].m_Normals;
-						m_ImportedObjects[iCurObject].m_Dirty = true;
-					}
+					vCurVertices = m_ImportedObjects[iCurObject].m_Vertices;
+					vCurNormals = m_ImportedObjects[iCurObject].m_Normals;
+					m_ImportedObjects[iCurObject].m_Dirty = true;
 				}
 			}
 			else
@@ -595,11 +592,8 @@ public class SketchMemoryScript : MonoBehaviour
 					m_ActiveDrawingQuad = m_ImportedStrokes[m_ActiveDrawingStroke].m_NumQuads - 1;
 					iCurObject = m_ImportedStrokes[m_ActiveDrawingStroke].m_ObjectIndex;
 					
-					if (m_ImportedObjects[iCurObject].m_ValidObject)
-					{
-						vCurVertices = m_ImportedObjects[iCurObject].m_Vertices;
-						m_ImportedObjects[iCurObject].m_Dirty = true;
-					}
+					vCurVertices = m_ImportedObjects[iCurObject].m_Vertices;
+					m_ImportedObjects[iCurObject].m_Dirty = true;
 				}
 			}
 			else
@@ -610,7 +604,7 @@ public class SketchMemoryScript : MonoBehaviour
 				m_ImportedObjects[iCurObject].m_VertIndex -= 6;
 				int iVertIndex = m_ImportedObjects[iCurObject].m_VertIndex;
 
-				if (iVertIndex >= 0)
+				if (iVertIndex >= 0 && vCurVertices.Length > 0)
 				{
 					Vector3 vDist = vCurVertices[iVertIndex] - vCurVertices[iVertIndex + 1];
 					fDrawAmountRemaining -= vDist.magnitude; 
@@ -1111,8 +1105,8 @@ public class SketchMemoryScript : MonoBehaviour
 						}
 					}
 					
-					// Objects whose material is on the do-not-render list become invalid, so
-					// playback skips them and no mesh is built for them.
+					// Objects whose material is on the do-not-render list become invalid: they get
+					// an empty mesh, and playback passes over their strokes.
 					m_ImportedObjects[i].m_ValidObject = m_ImportedObjects[i].m_ValidObject && bMaterialRendered;
 
 					if( bMaterialRendered ) 
@@ -1244,14 +1238,14 @@ public class SketchMemoryScript : MonoBehaviour
 				return false;
 			}
 
-			if (m_ImportedObjects[i].m_ValidObject && !m_ImportedObjects[i].m_MeshInitialized)
+			if (!m_ImportedObjects[i].m_MeshInitialized)
 			{
 				MeshFilter mf = gmObj.GetComponent<MeshFilter>();
 				mf.mesh = new Mesh();
 				mf.mesh.MarkDynamic();
 
-				// Scratch vertex data
-				int iNumVerts = m_ImportedObjects[i].m_NumVerts;
+				// Scratch vertex data, empty for an invalid object
+				int iNumVerts = m_ImportedObjects[i].m_ValidObject ? m_ImportedObjects[i].m_NumVerts : 0;
 				// All verts start at zero. The triangle list is the identity 0..n-1, so every
 				// three verts form one triangle in the order the strokes wrote them.
 				Vector3[] vVertices = new Vector3[iNumVerts];

@@ -1,0 +1,23 @@
+// A plain stand-in for the engine's TextMesh and TextAsset; not the engine.
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextMesh : Component
+	{
+		string m_Text = "";
+
+		public string text { get { return m_Text; } set { m_Text = value; } }
+	}
+
+	public class TextAsset : Object
+	{
+		byte[] m_Bytes;
+
+		// Stand-in constructor: an asset holding the given bytes.
+		public TextAsset(byte[] aBytes) { m_Bytes = aBytes == null ? new byte[0] : (byte[])aBytes.Clone(); }
+
+		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
+		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+	}
+}
