@@ -14,15 +14,17 @@ public static class GalleryScene
 	public static ColorPickerPanel m_ColorPickerPanel;
 	public static AppStateMachine m_AppStateMachine;
 
+	// The viewer stands 4 units in front of the canvas.
+	static readonly Vector3 m_ViewerPosition = new Vector3(0.0f, 0.0f, -4.0f);
 	static readonly string[] m_MaterialProperties = { "_Color", "_MainTex" };
 
 	/// <summary>
-	/// Builds the scene; returns the viewer's head (the camera), which looks along +z from the origin.
+	/// Builds the scene; returns the viewer's head (the camera), which looks along +z from 4 units before the canvas.
 	/// </summary>
 	public static Transform Build(bool bSkipIntro)
 	{
 		// The viewer's head.
-		GameObject rHead = Make("Head", null, Vector3.zero, Vector3.one);
+		GameObject rHead = Make("Head", null, m_ViewerPosition, Vector3.one);
 		Camera rCamera = rHead.AddComponent<Camera>();
 		rCamera.fieldOfView = 60.0f;
 		rCamera.aspect = 1.0f;
@@ -36,25 +38,26 @@ public static class GalleryScene
 		rFadeRenderer.sharedMaterial.color = Color.black;
 		m_Head = rHead.transform;
 
-		// The canvas the sketches hang under, with the two lights the sketches set.
-		GameObject rCanvas = Make("Canvas", null, new Vector3(0.0f, 0.0f, 4.0f), Vector3.one);
+		// The canvas the sketches hang under, with the two lights the sketches set. It stands at the
+		// origin, as the sketches' import parent is made there and keeps that pose under the canvas.
+		GameObject rCanvas = Make("Canvas", null, Vector3.zero, Vector3.one);
 		CanvasScript rCanvasScript = rCanvas.AddComponent<CanvasScript>();
 		rCanvasScript.m_PrimaryLight1 = Make("Light1", rCanvas.transform, new Vector3(2.0f, 3.0f, -2.0f), Vector3.one).AddComponent<Light>();
 		rCanvasScript.m_PrimaryLight2 = Make("Light2", rCanvas.transform, new Vector3(-2.0f, -1.0f, -2.0f), Vector3.one).AddComponent<Light>();
 		m_Canvas = rCanvas.transform;
 
 		// The surface the viewer paints on, facing the viewer at the canvas depth.
-		m_SketchSurface = Make("SketchSurface", null, new Vector3(0.0f, 0.0f, 4.0f), Vector3.one);
+		m_SketchSurface = Make("SketchSurface", null, Vector3.zero, Vector3.one);
 		m_SketchSurface.AddComponent<BoxCollider>().size = new Vector3(6.0f, 4.0f, 0.01f);
 
 		// The pointer.
-		GameObject rPointer = Make("Pointer", null, new Vector3(0.0f, 0.0f, 4.0f), Vector3.one * 0.05f);
+		GameObject rPointer = Make("Pointer", null, Vector3.zero, Vector3.one * 0.05f);
 		Rend(rPointer, "Pointer");
 		rPointer.AddComponent<AudioSource>().clip = new AudioClip("PointerLoop");
 		rPointer.AddComponent<PointerScript>().m_MaxQuadsPerStroke = 200;
 
 		// The output window below the view.
-		GameObject rOutput = Make("OutputWindow", null, new Vector3(0.0f, -1.2f, 3.0f), Vector3.one * 0.1f);
+		GameObject rOutput = Make("OutputWindow", null, m_ViewerPosition + new Vector3(0.0f, -1.2f, 3.0f), Vector3.one * 0.1f);
 		Rend(rOutput, "Text");
 		OutputWindowScript rOutputScript = rOutput.AddComponent<OutputWindowScript>();
 		rOutputScript.m_Text = rOutput.AddComponent<TextMesh>();
@@ -178,7 +181,7 @@ public static class GalleryScene
 	// The gaze panel's common fields; the panel sits at yaw fYaw, 2.5 units away, facing the viewer.
 	static T MakePanel<T>(string sName, float fYaw, string sDescription, int iInfoTexts) where T : BaseGazePanel
 	{
-		GameObject rObject = Make(sName, null, Quaternion.Euler(0.0f, fYaw, 0.0f) * new Vector3(0.0f, 0.0f, 2.5f), Vector3.one);
+		GameObject rObject = Make(sName, null, m_ViewerPosition + Quaternion.Euler(0.0f, fYaw, 0.0f) * new Vector3(0.0f, 0.0f, 2.5f), Vector3.one);
 		rObject.transform.rotation = Quaternion.Euler(0.0f, fYaw, 0.0f);
 		GameObject rMesh = Make("Mesh", rObject.transform, Vector3.zero, Vector3.one);
 		GameObject rBorder = Make("Border", rMesh.transform, new Vector3(0.0f, 0.0f, 0.01f), new Vector3(1.6f, 1.4f, 0.01f));

@@ -7,6 +7,7 @@
 // press, release (the trigger), mouse <dx> <dy>, wheel <d> (for the next frame), wait <seconds>.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 
@@ -19,18 +20,7 @@ public static class Program
 	public static int Main(string[] asArgs)
 	{
 		GalleryScene.Build(Array.IndexOf(asArgs, "--skip-intro") >= 0);
-		bool bAnyInput = false;
-		string sLine;
-		while (Console.IsInputRedirected && (sLine = Console.ReadLine()) != null)
-		{
-			string[] asWords = sLine.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			if (asWords.Length > 0)
-			{
-				bAnyInput = true;
-				Execute(asWords);
-			}
-		}
-		if (bAnyInput)
+		if (Feed(Console.IsInputRedirected ? Console.In : TextReader.Null))
 		{
 			Run(0.5f);
 		}
@@ -47,6 +37,23 @@ public static class Program
 		}
 		Report();
 		return 0;
+	}
+
+	// Runs the commands read from rInput, a line at a time; false when there were none.
+	public static bool Feed(TextReader rInput)
+	{
+		bool bAnyInput = false;
+		string sLine;
+		while ((sLine = rInput.ReadLine()) != null)
+		{
+			string[] asWords = sLine.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (asWords.Length > 0)
+			{
+				bAnyInput = true;
+				Execute(asWords);
+			}
+		}
+		return bAnyInput;
 	}
 
 	static void Execute(string[] asWords)
@@ -88,7 +95,7 @@ public static class Program
 	}
 
 	// Runs frames for fSeconds (at least one), printing each new output-window line.
-	static void Run(float fSeconds)
+	public static void Run(float fSeconds)
 	{
 		int iFrames = Math.Max(1, (int)Math.Round(fSeconds / m_Step));
 		for (int iFrame = 0; iFrame < iFrames; ++iFrame)

@@ -680,6 +680,8 @@ public class SketchMemoryScript : MonoBehaviour
 	public void RequestAsyncImport( string sFilename , bool bFromResources )
 	{
 		ClearImportedObjects();
+		// The old strokes go with their objects, so a failed import leaves nothing to rewind.
+		m_ImportedStrokes = null;
 
 		m_CurrentImportingState = ImportingState.Importing;
 
