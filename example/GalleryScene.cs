@@ -304,6 +304,8 @@ public static class GalleryScene
 		ColorPickerPanel rPanel = MakePanel<ColorPickerPanel>("ColorPickerPanel", 35.0f, "Colors", 1);
 		Transform rMesh = rPanel.m_Mesh.transform;
 		rPanel.m_ColorPickerSelector = Part<ColorPickerSelector>("Selector", rMesh, new Vector3(0.0f, 0.0f, -0.02f), new Vector3(0.9f, 0.9f, 0.01f));
+		// The selector is a flat quad: the picker reads it as a unit square in its own plane.
+		((BoxCollider)rPanel.m_ColorPickerSelector.collider).size = new Vector3(1.0f, 1.0f, 0.0f);
 		rPanel.m_ColorPickerSlider = Part<ColorPickerSlider>("Slider", rMesh, new Vector3(0.55f, 0.0f, -0.02f), new Vector3(0.1f, 0.9f, 0.01f));
 		rPanel.m_ColorSpaceToggle = Part<ColorSpaceToggle>("SpaceToggle", rMesh, new Vector3(0.55f, 0.55f, -0.02f), new Vector3(0.15f, 0.15f, 0.01f));
 		rPanel.m_ColorSpaceToggle.m_ColorSpaceRGBTexture = new Texture2D(4, 4);
@@ -311,7 +313,7 @@ public static class GalleryScene
 		rPanel.m_ColorPickerSelectorBorderCube = Rend(Make("BorderCube", rMesh, new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.95f, 0.95f, 0.01f)), "BorderCube");
 		rPanel.m_ColorPickerSelectorBorderCylinder = Rend(Make("BorderCylinder", rMesh, new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.95f, 0.95f, 0.01f)), "BorderCylinder");
 		// The highlights are the selector's and slider's children; both tint every child renderer.
-		rPanel.m_CurrentColorHighlight = Make("ColorHighlight", rPanel.m_ColorPickerSelector.transform, new Vector3(0.0f, 0.0f, -0.5f), Vector3.one * 0.05f);
+		rPanel.m_CurrentColorHighlight = Make("ColorHighlight", rPanel.m_ColorPickerSelector.transform, Vector3.zero, Vector3.one * 0.05f);
 		Rend(rPanel.m_CurrentColorHighlight, "Highlight");
 		rPanel.m_CurrentSliderHighlight = Make("SliderHighlight", rPanel.m_ColorPickerSlider.transform, new Vector3(0.0f, 0.0f, -0.5f), new Vector3(1.2f, 0.03f, 1.0f));
 		Rend(rPanel.m_CurrentSliderHighlight, "Highlight");

@@ -59,7 +59,7 @@ public class GazePanelTests
 		Assert.NotEqual(rGreenish, rPointer.GetCurrentColor());
 		Near(rSelector.GetColorFromPosition(rHighlight.position, true), rPointer.GetCurrentColor());
 
-		Assert.Equal(-0.5f, rSelector.transform.InverseTransformPoint(rPointer.transform.position).z, 2);
+		Assert.Equal(0.0f, rSelector.transform.InverseTransformPoint(rPointer.transform.position).z, 2);
 		Assert.True(Vector3.Dot(rPointer.transform.forward, -rSelector.transform.forward) > 0.999f);
 		Assert.True(P<Renderer>(rPanel, "m_ColorSwatchCurrentRenderer").enabled);
 		Assert.True(P<Renderer>(rPanel, "m_ColorSwatchPreviousRenderer").enabled);
@@ -165,7 +165,7 @@ public class GazePanelTests
 		ColorPickerPanel rPanel = GalleryScene.m_ColorPickerPanel;
 		ColorPickerSelector rSelector = rPanel.m_ColorPickerSelector;
 		Transform rHighlight = rPanel.m_CurrentColorHighlight.transform;
-		rHighlight.localPosition = new Vector3(0.45f, 0.3f, -0.5f);
+		rHighlight.localPosition = new Vector3(0.45f, 0.3f, 0.0f);
 		Assert.True(rSelector.GetColorFromPosition(rHighlight.position, false).a < 0.2f);
 		rPanel.ResetPointerColor();
 		Vector3 vLocal = rHighlight.localPosition;

@@ -16,13 +16,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute
 	{
-		public readonly float min;
-		public readonly float max;
-
 		public RangeAttribute(float fMin, float fMax)
 		{
-			min = fMin;
-			max = fMax;
 		}
 	}
 }

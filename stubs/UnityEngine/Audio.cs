@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float pitch { get; set; } = 1.0f;
-		public float volume { get; set; } = 1.0f;
 		public bool loop { get; set; }
 		public bool isPlaying { get { return m_bPlaying; } }
 

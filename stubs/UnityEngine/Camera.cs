@@ -21,21 +21,5 @@ namespace UnityEngine
 		}
 
 		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
-
-		// The first live, enabled camera.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera rCamera in (Camera[])FindObjectsOfType(typeof(Camera)))
-				{
-					if (rCamera.enabled)
-					{
-						return rCamera;
-					}
-				}
-				return null;
-			}
-		}
 	}
 }

@@ -26,14 +26,7 @@ namespace UnityEngine
 		public static Color white => new Color(1.0f, 1.0f, 1.0f, 1.0f);
 		public static Color black => new Color(0.0f, 0.0f, 0.0f, 1.0f);
 		public static Color red => new Color(1.0f, 0.0f, 0.0f, 1.0f);
-		public static Color green => new Color(0.0f, 1.0f, 0.0f, 1.0f);
 		public static Color blue => new Color(0.0f, 0.0f, 1.0f, 1.0f);
-		public static Color clear => new Color(0.0f, 0.0f, 0.0f, 0.0f);
-		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1.0f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1.0f);
-		public static Color yellow => new Color(1.0f, 0.92156863f, 0.015686275f, 1.0f);
-		public static Color cyan => new Color(0.0f, 1.0f, 1.0f, 1.0f);
-		public static Color magenta => new Color(1.0f, 0.0f, 1.0f, 1.0f);
 
 		public static Color Lerp(Color cA, Color cB, float fT)
 		{
@@ -41,20 +34,7 @@ namespace UnityEngine
 			return new Color(cA.r + (cB.r - cA.r) * fT, cA.g + (cB.g - cA.g) * fT, cA.b + (cB.b - cA.b) * fT, cA.a + (cB.a - cA.a) * fT);
 		}
 
-		public static Color operator +(Color cA, Color cB) => new Color(cA.r + cB.r, cA.g + cB.g, cA.b + cB.b, cA.a + cB.a);
 		public static Color operator -(Color cA, Color cB) => new Color(cA.r - cB.r, cA.g - cB.g, cA.b - cB.b, cA.a - cB.a);
-		public static Color operator *(Color cA, Color cB) => new Color(cA.r * cB.r, cA.g * cB.g, cA.b * cB.b, cA.a * cB.a);
-		public static Color operator *(Color cA, float fD) => new Color(cA.r * fD, cA.g * fD, cA.b * fD, cA.a * fD);
-		public static Color operator *(float fD, Color cA) => new Color(cA.r * fD, cA.g * fD, cA.b * fD, cA.a * fD);
-		public static Color operator /(Color cA, float fD) => new Color(cA.r / fD, cA.g / fD, cA.b / fD, cA.a / fD);
-
-		public static bool operator ==(Color cA, Color cB)
-		{
-			Color cD = cA - cB;
-			return cD.r * cD.r + cD.g * cD.g + cD.b * cD.b + cD.a * cD.a < 1e-10f;
-		}
-
-		public static bool operator !=(Color cA, Color cB) => !(cA == cB);
 
 		public static implicit operator Color(Color32 cC) => new Color(cC.r / 255.0f, cC.g / 255.0f, cC.b / 255.0f, cC.a / 255.0f);
 		public static implicit operator Color32(Color cC) => new Color32(ToByte(cC.r), ToByte(cC.g), ToByte(cC.b), ToByte(cC.a));

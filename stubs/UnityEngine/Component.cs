@@ -12,10 +12,7 @@ namespace UnityEngine
 		internal override string GetName() { return (object)m_GameObject == null ? base.GetName() : m_GameObject.name; }
 		internal override void SetName(string sName) { m_GameObject.name = sName; }
 
-		public Component GetComponent(Type tType) { return m_GameObject.GetComponent(tType); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }

@@ -41,14 +41,6 @@ namespace UnityEngine
 			}
 			return iCount;
 		}
-
-		public void Clear()
-		{
-			if (m_Particles != null)
-			{
-				m_Particles.Clear();
-			}
-		}
 	}
 
 	public class TrailRenderer : Renderer

@@ -11,10 +11,6 @@ namespace UnityEngine
 		internal bool m_Template;
 		Transform m_Transform;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string sName)
 		{
 			name = sName;
@@ -93,30 +89,8 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-		public Component[] GetComponents(Type tType) { return m_Components.FindAll(tType.IsInstanceOfType).ToArray(); }
-
-		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), rComponent => (T)(object)rComponent); }
-
-		// Depth first through active objects, this one first, as in the engine.
-		public Component GetComponentInChildren(Type tType)
-		{
-			if (!activeInHierarchy)
-			{
-				return null;
-			}
-			Component rFound = GetComponent(tType);
-			for (int iChild = 0; iChild < m_Transform.childCount && (object)rFound == null; ++iChild)
-			{
-				rFound = m_Transform.GetChild(iChild).gameObject.GetComponentInChildren(tType);
-			}
-			return rFound;
-		}
-
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		internal override void DestroyNow()
 		{

@@ -1,7 +1,5 @@
 // A plain stand-in for the engine's Bounds, Ray, RaycastHit and Matrix4x4; not the engine itself.
 using System;
-using System.Globalization;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -16,18 +14,6 @@ namespace UnityEngine
 			m_Extents = vSize * 0.5f;
 		}
 
-		public Vector3 center { get => m_Center; set => m_Center = value; }
-		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-		public Vector3 size { get => m_Extents * 2.0f; set => m_Extents = value * 0.5f; }
-		public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
-		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
-
-		public void SetMinMax(Vector3 vMin, Vector3 vMax)
-		{
-			m_Extents = (vMax - vMin) * 0.5f;
-			m_Center = vMin + m_Extents;
-		}
-
 		// Grows the size by fAmount on every axis.
 		public void Expand(float fAmount)
 		{
@@ -36,28 +22,13 @@ namespace UnityEngine
 
 		public void Encapsulate(Vector3 vPoint)
 		{
-			SetMinMax(Vector3.Min(min, vPoint), Vector3.Max(max, vPoint));
+			Vector3 vMin = m_Center - m_Extents;
+			Vector3 vMax = m_Center + m_Extents;
+			vMin = new Vector3(Math.Min(vMin.x, vPoint.x), Math.Min(vMin.y, vPoint.y), Math.Min(vMin.z, vPoint.z));
+			vMax = new Vector3(Math.Max(vMax.x, vPoint.x), Math.Max(vMax.y, vPoint.y), Math.Max(vMax.z, vPoint.z));
+			m_Extents = (vMax - vMin) * 0.5f;
+			m_Center = vMin + m_Extents;
 		}
-
-		public void Encapsulate(Bounds rBounds)
-		{
-			Encapsulate(rBounds.min);
-			Encapsulate(rBounds.max);
-		}
-
-		public bool Contains(Vector3 vPoint)
-		{
-			Vector3 vMin = min;
-			Vector3 vMax = max;
-			return vPoint.x >= vMin.x && vPoint.x <= vMax.x && vPoint.y >= vMin.y && vPoint.y <= vMax.y && vPoint.z >= vMin.z && vPoint.z <= vMax.z;
-		}
-
-		public static bool operator ==(Bounds rA, Bounds rB) => rA.m_Center == rB.m_Center && rA.m_Extents == rB.m_Extents;
-		public static bool operator !=(Bounds rA, Bounds rB) => !(rA == rB);
-
-		public override bool Equals(object rOther) => rOther is Bounds rB && m_Center.Equals(rB.m_Center) && m_Extents.Equals(rB.m_Extents);
-		public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
-		public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
 	}
 
 	public struct Ray
@@ -75,14 +46,11 @@ namespace UnityEngine
 		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
 
 		public Vector3 GetPoint(float fDistance) => m_Origin + m_Direction * fDistance;
-
-		public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 	}
 
@@ -94,46 +62,31 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public float this[int iIndex]
+		public float this[int iRow, int iCol]
 		{
 			get
 			{
-				if ((uint)iIndex >= 16)
+				switch (iRow + iCol * 4)
 				{
-					throw new IndexOutOfRangeException("Invalid matrix index!");
+					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
 				}
-				return Unsafe.Add(ref m00, iIndex);
 			}
 			set
 			{
-				if ((uint)iIndex >= 16)
+				switch (iRow + iCol * 4)
 				{
-					throw new IndexOutOfRangeException("Invalid matrix index!");
+					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+					default: throw new IndexOutOfRangeException("Invalid matrix index!");
 				}
-				Unsafe.Add(ref m00, iIndex) = value;
 			}
 		}
-
-		public float this[int iRow, int iCol]
-		{
-			get => this[iRow + iCol * 4];
-			set => this[iRow + iCol * 4] = value;
-		}
-
-		public static Matrix4x4 zero => new Matrix4x4();
-
-		public static Matrix4x4 identity
-		{
-			get
-			{
-				Matrix4x4 mResult = new Matrix4x4();
-				mResult.m00 = mResult.m11 = mResult.m22 = mResult.m33 = 1.0f;
-				return mResult;
-			}
-		}
-
-		public Vector4 GetColumn(int iCol) => new Vector4(this[0, iCol], this[1, iCol], this[2, iCol], this[3, iCol]);
-		public Vector4 GetRow(int iRow) => new Vector4(this[iRow, 0], this[iRow, 1], this[iRow, 2], this[iRow, 3]);
 
 		public void SetColumn(int iCol, Vector4 vColumn)
 		{
@@ -150,15 +103,6 @@ namespace UnityEngine
 			mResult.m11 = vScale.y;
 			mResult.m22 = vScale.z;
 			mResult.m33 = 1.0f;
-			return mResult;
-		}
-
-		public static Matrix4x4 Translate(Vector3 vPos)
-		{
-			Matrix4x4 mResult = identity;
-			mResult.m03 = vPos.x;
-			mResult.m13 = vPos.y;
-			mResult.m23 = vPos.z;
 			return mResult;
 		}
 
@@ -185,19 +129,6 @@ namespace UnityEngine
 			mResult.m23 = 2.0f * fFar * fNear / fDepth;
 			mResult.m32 = -1.0f;
 			return mResult;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 mResult = new Matrix4x4();
-				for (int iIndex = 0; iIndex < 16; iIndex++)
-				{
-					mResult[iIndex / 4, iIndex % 4] = this[iIndex % 4, iIndex / 4];
-				}
-				return mResult;
-			}
 		}
 
 		// The general inverse by cofactors; a singular matrix gives zero.
@@ -254,75 +185,18 @@ namespace UnityEngine
 			return mResult;
 		}
 
-		public static Vector4 operator *(Matrix4x4 mA, Vector4 vV)
-		{
-			return new Vector4(
-				mA.m00 * vV.x + mA.m01 * vV.y + mA.m02 * vV.z + mA.m03 * vV.w,
-				mA.m10 * vV.x + mA.m11 * vV.y + mA.m12 * vV.z + mA.m13 * vV.w,
-				mA.m20 * vV.x + mA.m21 * vV.y + mA.m22 * vV.z + mA.m23 * vV.w,
-				mA.m30 * vV.x + mA.m31 * vV.y + mA.m32 * vV.z + mA.m33 * vV.w);
-		}
-
-		// Transforms a point, dividing by the resulting w (for projections).
-		public Vector3 MultiplyPoint(Vector3 vPoint)
-		{
-			Vector4 vResult = this * new Vector4(vPoint.x, vPoint.y, vPoint.z, 1.0f);
-			return new Vector3(vResult.x, vResult.y, vResult.z) / vResult.w;
-		}
-
 		// Transforms a point by an affine matrix (ignores the bottom row).
-		public Vector3 MultiplyPoint3x4(Vector3 vPoint)
+		public Vector3 MultiplyPoint3x4(Vector3 vPoint) { return Multiply(vPoint, 1.0f); }
+
+		public Vector3 MultiplyVector(Vector3 vDir) { return Multiply(vDir, 0.0f); }
+
+		// The top three rows times (vV, fW).
+		Vector3 Multiply(Vector3 vV, float fW)
 		{
-			Vector4 vResult = this * new Vector4(vPoint.x, vPoint.y, vPoint.z, 1.0f);
-			return new Vector3(vResult.x, vResult.y, vResult.z);
-		}
-
-		public Vector3 MultiplyVector(Vector3 vDir)
-		{
-			Vector4 vResult = this * new Vector4(vDir.x, vDir.y, vDir.z, 0.0f);
-			return new Vector3(vResult.x, vResult.y, vResult.z);
-		}
-
-		public static bool operator ==(Matrix4x4 mA, Matrix4x4 mB)
-		{
-			for (int iCol = 0; iCol < 4; iCol++)
-			{
-				if (mA.GetColumn(iCol) != mB.GetColumn(iCol))
-				{
-					return false;
-				}
-			}
-			return true;
-		}
-
-		public static bool operator !=(Matrix4x4 mA, Matrix4x4 mB) => !(mA == mB);
-
-		public override bool Equals(object rOther)
-		{
-			if (!(rOther is Matrix4x4 mB))
-			{
-				return false;
-			}
-			for (int iIndex = 0; iIndex < 16; iIndex++)
-			{
-				if (!this[iIndex].Equals(mB[iIndex]))
-				{
-					return false;
-				}
-			}
-			return true;
-		}
-
-		public override int GetHashCode() => HashCode.Combine(GetColumn(0), GetColumn(1), GetColumn(2), GetColumn(3));
-
-		public override string ToString()
-		{
-			string sResult = "";
-			for (int iRow = 0; iRow < 4; iRow++)
-			{
-				sResult += string.Format(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[iRow, 0], this[iRow, 1], this[iRow, 2], this[iRow, 3]);
-			}
-			return sResult;
+			return new Vector3(
+				m00 * vV.x + m01 * vV.y + m02 * vV.z + m03 * fW,
+				m10 * vV.x + m11 * vV.y + m12 * vV.z + m13 * fW,
+				m20 * vV.x + m21 * vV.y + m22 * vV.z + m23 * fW);
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		Color32[] m_Colors = new Color32[0];
 		Vector4[] m_Tangents = new Vector4[0];
 		Bounds m_Bounds;
-		bool m_bDynamic;
 
 		public Mesh()
 		{
@@ -29,7 +28,6 @@ namespace UnityEngine
 			m_Colors = rSource.m_Colors;
 			m_Tangents = rSource.m_Tangents;
 			m_Bounds = rSource.m_Bounds;
-			m_bDynamic = rSource.m_bDynamic;
 		}
 
 		static T[] Copy<T>(T[] aValues) { return aValues == null ? new T[0] : (T[])aValues.Clone(); }
@@ -42,7 +40,6 @@ namespace UnityEngine
 		public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
-		internal bool isDynamic { get { return m_bDynamic; } }
 
 		public void RecalculateBounds()
 		{
@@ -52,8 +49,6 @@ namespace UnityEngine
 				m_Bounds.Encapsulate(vPos);
 			}
 		}
-
-		public void Clear() { Clear(true); }
 
 		public void Clear(bool bKeepVertexLayout)
 		{
@@ -66,7 +61,8 @@ namespace UnityEngine
 			m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
-		public void MarkDynamic() { m_bDynamic = true; }
+		// A hint for the GPU; nothing a script can see changes.
+		public void MarkDynamic() { }
 
 		// Reordering for the GPU changes nothing a script can see; the data is kept as it is.
 		public void Optimize() { }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return m_ObjectName; }
 		internal virtual void SetName(string sName) { m_ObjectName = sName; }
 
-		public int GetInstanceID() { return m_InstanceID; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return m_InstanceID; }
 
@@ -66,14 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DestroyImmediate(Object rObject)
-		{
-			if (rObject != null)
-			{
-				rObject.DestroyNow();
-			}
-		}
-
 		internal virtual void DestroyNow() { m_IsDestroyed = true; }
 
 		// Live, non-template objects on active game objects; the array's runtime type is tType[].
@@ -104,12 +95,6 @@ namespace UnityEngine
 				aResult.SetValue(aFound[iIndex], iIndex);
 			}
 			return (Object[])aResult;
-		}
-
-		public static Object FindObjectOfType(Type tType)
-		{
-			Object[] aFound = FindObjectsOfType(tType);
-			return aFound.Length > 0 ? aFound[0] : null;
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // A plain stand-in for the engine's Quaternion; not the engine itself. Left-handed space (+x right,
 // +y up, +z forward), angles in degrees.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -22,8 +21,6 @@ namespace UnityEngine
 
 		public static Quaternion identity => new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
 
-		public static float Dot(Quaternion qA, Quaternion qB) => qA.x * qB.x + qA.y * qB.y + qA.z * qB.z + qA.w * qB.w;
-
 		public static Quaternion AngleAxis(float fAngle, Vector3 vAxis)
 		{
 			vAxis.Normalize();
@@ -42,11 +39,9 @@ namespace UnityEngine
 			return AngleAxis(fY, Vector3.up) * AngleAxis(fX, Vector3.right) * AngleAxis(fZ, Vector3.forward);
 		}
 
-		public static Quaternion Euler(Vector3 vEuler) => Euler(vEuler.x, vEuler.y, vEuler.z);
-
 		public static Quaternion Inverse(Quaternion qRot)
 		{
-			float fNormSq = Dot(qRot, qRot);
+			float fNormSq = qRot.x * qRot.x + qRot.y * qRot.y + qRot.z * qRot.z + qRot.w * qRot.w;
 			if (fNormSq <= 0.0f)
 			{
 				return qRot;
@@ -104,53 +99,6 @@ namespace UnityEngine
 			return qResult;
 		}
 
-		// Degrees in [0, 360) such that Euler(eulerAngles) gives this rotation.
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				// Entries of the rotation matrix R = Ry * Rx * Rz, in double for accuracy near +-90 on x.
-				double dNorm = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
-				if (dNorm <= 0.0)
-				{
-					return Vector3.zero;
-				}
-				double dX = x / dNorm, dY = y / dNorm, dZ = z / dNorm, dW = w / dNorm;
-				double dM02 = 2.0 * (dX * dZ + dY * dW);
-				double dM22 = 1.0 - 2.0 * (dX * dX + dY * dY);
-				double dM10 = 2.0 * (dX * dY + dZ * dW);
-				double dM11 = 1.0 - 2.0 * (dX * dX + dZ * dZ);
-				double dM12 = 2.0 * (dY * dZ - dX * dW);
-				double dM00 = 1.0 - 2.0 * (dY * dY + dZ * dZ);
-				double dM01 = 2.0 * (dX * dY - dZ * dW);
-				double dCosX = Math.Sqrt(dM02 * dM02 + dM22 * dM22);
-				double dAngleX = Math.Atan2(-dM12, dCosX);
-				double dAngleY;
-				double dAngleZ = 0.0;
-				if (dCosX > 1e-6)
-				{
-					dAngleY = Math.Atan2(dM02, dM22);
-					dAngleZ = Math.Atan2(dM10, dM11);
-				}
-				else
-				{
-					dAngleY = dM12 < 0.0 ? Math.Atan2(dM01, dM00) : Math.Atan2(-dM01, dM00);
-				}
-				const double dToDeg = 180.0 / Math.PI;
-				return new Vector3(Wrap360((float)(dAngleX * dToDeg)), Wrap360((float)(dAngleY * dToDeg)), Wrap360((float)(dAngleZ * dToDeg)));
-			}
-			set
-			{
-				this = Euler(value);
-			}
-		}
-
-		static float Wrap360(float fAngle)
-		{
-			fAngle %= 360.0f;
-			return fAngle < 0.0f ? fAngle + 360.0f : fAngle;
-		}
-
 		public static Quaternion operator *(Quaternion qA, Quaternion qB)
 		{
 			return new Quaternion(
@@ -167,12 +115,5 @@ namespace UnityEngine
 			Vector3 vT = Vector3.Cross(vQ, vPoint) * 2.0f;
 			return vPoint + vT * qRot.w + Vector3.Cross(vQ, vT);
 		}
-
-		public static bool operator ==(Quaternion qA, Quaternion qB) => Dot(qA, qB) > 0.999999f;
-		public static bool operator !=(Quaternion qA, Quaternion qB) => !(qA == qB);
-
-		public override bool Equals(object rOther) => rOther is Quaternion qB && x.Equals(qB.x) && y.Equals(qB.y) && z.Equals(qB.z) && w.Equals(qB.w);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 	}
 }

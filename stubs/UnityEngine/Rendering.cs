@@ -58,7 +58,6 @@ namespace UnityEngine
 			m_Textures = new Dictionary<string, Texture>(rSource.m_Textures);
 		}
 
-		public Shader shader { get { return m_Shader; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
@@ -116,37 +115,26 @@ namespace UnityEngine
 		internal static void Reset() { m_GlobalMatrices.Clear(); }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureWrapMode { Clamp = 1 }
 
 	public class Texture : Object
 	{
-		protected int m_Width;
-		protected int m_Height;
-
-		public int width { get { return m_Width; } }
-		public int height { get { return m_Height; } }
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
 	{
 		Color[] m_Pixels;
-		TextureFormat m_Format;
 
 		public Texture2D(int iWidth, int iHeight) : this(iWidth, iHeight, TextureFormat.RGBA32, true, false) { }
 		public Texture2D(int iWidth, int iHeight, TextureFormat eFormat, bool bMipmap) : this(iWidth, iHeight, eFormat, bMipmap, false) { }
 
 		public Texture2D(int iWidth, int iHeight, TextureFormat eFormat, bool bMipmap, bool bLinear)
 		{
-			m_Width = iWidth;
-			m_Height = iHeight;
-			m_Format = eFormat;
 			m_Pixels = new Color[iWidth * iHeight];
 		}
-
-		public TextureFormat format { get { return m_Format; } }
 
 		public void SetPixels(Color[] aColors)
 		{
@@ -158,29 +146,6 @@ namespace UnityEngine
 		}
 
 		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-
-		// Coordinates outside the texture wrap or clamp as wrapMode says.
-		public Color GetPixel(int iX, int iY)
-		{
-			if (m_Pixels.Length == 0)
-			{
-				return new Color(0.0f, 0.0f, 0.0f, 0.0f);
-			}
-			return m_Pixels[Fold(iY, m_Height) * m_Width + Fold(iX, m_Width)];
-		}
-
-		public void SetPixel(int iX, int iY, Color rColor)
-		{
-			if (m_Pixels.Length > 0)
-			{
-				m_Pixels[Fold(iY, m_Height) * m_Width + Fold(iX, m_Width)] = rColor;
-			}
-		}
-
-		int Fold(int iValue, int iSize)
-		{
-			return wrapMode == TextureWrapMode.Repeat ? ((iValue % iSize) + iSize) % iSize : Math.Clamp(iValue, 0, iSize - 1);
-		}
 
 		// Nothing to upload: the pixel array is the texture.
 		public void Apply() { }
@@ -201,16 +166,16 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			m_Width = rImage.Width;
-			m_Height = rImage.Height;
-			m_Pixels = new Color[m_Width * m_Height];
-			for (int iY = 0; iY < m_Height; ++iY)
+			int iWidth = rImage.Width;
+			int iHeight = rImage.Height;
+			m_Pixels = new Color[iWidth * iHeight];
+			for (int iY = 0; iY < iHeight; ++iY)
 			{
-				for (int iX = 0; iX < m_Width; ++iX)
+				for (int iX = 0; iX < iWidth; ++iX)
 				{
-					int iSrc = ((m_Height - 1 - iY) * m_Width + iX) * 4;
+					int iSrc = ((iHeight - 1 - iY) * iWidth + iX) * 4;
 					byte[] aData = rImage.Data;
-					m_Pixels[iY * m_Width + iX] = new Color(aData[iSrc] / 255.0f, aData[iSrc + 1] / 255.0f, aData[iSrc + 2] / 255.0f, aData[iSrc + 3] / 255.0f);
+					m_Pixels[iY * iWidth + iX] = new Color(aData[iSrc] / 255.0f, aData[iSrc + 1] / 255.0f, aData[iSrc + 2] / 255.0f, aData[iSrc + 3] / 255.0f);
 				}
 			}
 			return true;

@@ -9,8 +9,6 @@ namespace UnityEngine
 	{
 		public static Object Load(string sPath) { return Load(sPath, typeof(Object)); }
 
-		public static T Load<T>(string sPath) where T : Object { return Load(sPath, typeof(T)) as T; }
-
 		// Resources/<path>.<any extension>: a Material (its shader's properties one a line) when asked
 		// for one or when the file is a .mat, else a TextAsset of the bytes; null when missing.
 		public static Object Load(string sPath, Type rType)

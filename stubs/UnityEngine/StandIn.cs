@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		public static void RunFrame(float fDeltaTime)
 		{
-			Time.frameCount++;
 			Time.time += fDeltaTime;
 			m_FixedAccumulator += fDeltaTime;
 			while (Time.fixedDeltaTime > 0.0f && m_FixedAccumulator >= Time.fixedDeltaTime - 1e-6f)

@@ -1,6 +1,4 @@
 // A plain stand-in for the engine's TextMesh and TextAsset; not the engine.
-using System.Text;
-
 namespace UnityEngine
 {
 	public class TextMesh : Component
@@ -18,6 +16,5 @@ namespace UnityEngine
 		public TextAsset(byte[] aBytes) { m_Bytes = aBytes == null ? new byte[0] : (byte[])aBytes.Clone(); }
 
 		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
-		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 	}
 }

@@ -9,14 +9,12 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount { get; internal set; }
 
 		internal static void Reset()
 		{
 			deltaTime = 0.0f;
 			time = 0.0f;
 			fixedDeltaTime = 0.02f;
-			frameCount = 0;
 		}
 	}
 
@@ -24,12 +22,10 @@ namespace UnityEngine
 	{
 		static bool[] m_Held = new bool[3];
 		static bool[] m_Down = new bool[3];
-		static bool[] m_Up = new bool[3];
 		static Dictionary<string, float> m_Axes = new Dictionary<string, float>();
 
 		public static bool GetMouseButton(int iButton) { return m_Held[iButton]; }
 		public static bool GetMouseButtonDown(int iButton) { return m_Down[iButton]; }
-		public static bool GetMouseButtonUp(int iButton) { return m_Up[iButton]; }
 
 		public static float GetAxis(string sName)
 		{
@@ -37,13 +33,12 @@ namespace UnityEngine
 			return m_Axes.TryGetValue(sName, out fValue) ? fValue : 0.0f;
 		}
 
-		// Stand-in only: a press or release shows as a down or up edge in the next frame.
+		// Stand-in only: a press shows as a down edge in the next frame.
 		public static void SetMouseButton(int iButton, bool bDown)
 		{
 			if (bDown != m_Held[iButton])
 			{
 				m_Down[iButton] |= bDown;
-				m_Up[iButton] |= !bDown;
 			}
 			m_Held[iButton] = bDown;
 		}
@@ -54,7 +49,6 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			System.Array.Clear(m_Down);
-			System.Array.Clear(m_Up);
 			m_Axes.Clear();
 		}
 

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -29,7 +28,6 @@ namespace UnityEngine
 			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
 		public Vector3 forward
@@ -44,7 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
@@ -65,8 +62,6 @@ namespace UnityEngine
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int iIndex) { return m_Children[iIndex]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-
-		public void SetParent(Transform rParent) { SetParent(rParent, true); }
 
 		// With bWorldPositionStays the world position and rotation are kept, and the scale as far
 		// as an axis-aligned scale can express it.
@@ -117,7 +112,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformDirection(Vector3 vDirection) { return rotation * vDirection; }
-		public Vector3 InverseTransformDirection(Vector3 vDirection) { return Quaternion.Inverse(rotation) * vDirection; }
 
 		public void LookAt(Vector3 vTarget) { LookAt(vTarget, Vector3.up); }
 

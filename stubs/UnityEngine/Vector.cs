@@ -16,44 +16,10 @@ namespace UnityEngine
 		}
 
 		public static Vector2 zero => new Vector2(0.0f, 0.0f);
-		public static Vector2 one => new Vector2(1.0f, 1.0f);
 		public static Vector2 up => new Vector2(0.0f, 1.0f);
-		public static Vector2 right => new Vector2(1.0f, 0.0f);
-
-		public float this[int iIndex]
-		{
-			get
-			{
-				switch (iIndex)
-				{
-					case 0: return x;
-					case 1: return y;
-					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-				}
-			}
-			set
-			{
-				switch (iIndex)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-				}
-			}
-		}
 
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => (float)Math.Sqrt(x * x + y * y);
-
-		public Vector2 normalized
-		{
-			get
-			{
-				Vector2 vResult = this;
-				vResult.Normalize();
-				return vResult;
-			}
-		}
 
 		public void Set(float fX, float fY)
 		{
@@ -68,7 +34,6 @@ namespace UnityEngine
 		}
 
 		public static float Dot(Vector2 vA, Vector2 vB) => vA.x * vB.x + vA.y * vB.y;
-		public static float Distance(Vector2 vA, Vector2 vB) => (vA - vB).magnitude;
 
 		// Unsigned angle in degrees between the two vectors.
 		public static float Angle(Vector2 vFrom, Vector2 vTo)
@@ -81,23 +46,11 @@ namespace UnityEngine
 			return (float)Math.Acos(Mathf.Clamp(Dot(vFrom, vTo) / fDenominator, -1.0f, 1.0f)) * Mathf.Rad2Deg;
 		}
 
-		public static Vector2 Lerp(Vector2 vA, Vector2 vB, float fT)
-		{
-			fT = Mathf.Clamp01(fT);
-			return new Vector2(vA.x + (vB.x - vA.x) * fT, vA.y + (vB.y - vA.y) * fT);
-		}
-
 		public static Vector2 operator +(Vector2 vA, Vector2 vB) => new Vector2(vA.x + vB.x, vA.y + vB.y);
 		public static Vector2 operator -(Vector2 vA, Vector2 vB) => new Vector2(vA.x - vB.x, vA.y - vB.y);
-		public static Vector2 operator -(Vector2 vA) => new Vector2(-vA.x, -vA.y);
-		public static Vector2 operator *(Vector2 vA, float fD) => new Vector2(vA.x * fD, vA.y * fD);
-		public static Vector2 operator *(float fD, Vector2 vA) => new Vector2(vA.x * fD, vA.y * fD);
 		public static Vector2 operator /(Vector2 vA, float fD) => new Vector2(vA.x / fD, vA.y / fD);
-		public static bool operator ==(Vector2 vA, Vector2 vB) => (vA - vB).sqrMagnitude < 1e-10f;
-		public static bool operator !=(Vector2 vA, Vector2 vB) => !(vA == vB);
 
 		public static implicit operator Vector2(Vector3 vV) => new Vector2(vV.x, vV.y);
-		public static implicit operator Vector3(Vector2 vV) => new Vector3(vV.x, vV.y, 0.0f);
 
 		public override bool Equals(object rOther) => rOther is Vector2 vB && x.Equals(vB.x) && y.Equals(vB.y);
 		public override int GetHashCode() => HashCode.Combine(x, y);
@@ -117,45 +70,11 @@ namespace UnityEngine
 			z = fZ;
 		}
 
-		public Vector3(float fX, float fY)
-		{
-			x = fX;
-			y = fY;
-			z = 0.0f;
-		}
-
 		public static Vector3 zero => new Vector3(0.0f, 0.0f, 0.0f);
 		public static Vector3 one => new Vector3(1.0f, 1.0f, 1.0f);
 		public static Vector3 up => new Vector3(0.0f, 1.0f, 0.0f);
-		public static Vector3 down => new Vector3(0.0f, -1.0f, 0.0f);
 		public static Vector3 forward => new Vector3(0.0f, 0.0f, 1.0f);
-		public static Vector3 back => new Vector3(0.0f, 0.0f, -1.0f);
 		public static Vector3 right => new Vector3(1.0f, 0.0f, 0.0f);
-		public static Vector3 left => new Vector3(-1.0f, 0.0f, 0.0f);
-
-		public float this[int iIndex]
-		{
-			get
-			{
-				switch (iIndex)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
-			set
-			{
-				switch (iIndex)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
-		}
 
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -183,35 +102,19 @@ namespace UnityEngine
 			this = fMag > 1e-5f ? this / fMag : zero;
 		}
 
-		public void Scale(Vector3 vScale)
-		{
-			x *= vScale.x;
-			y *= vScale.y;
-			z *= vScale.z;
-		}
-
 		public static Vector3 Scale(Vector3 vA, Vector3 vB) => new Vector3(vA.x * vB.x, vA.y * vB.y, vA.z * vB.z);
 		public static float Dot(Vector3 vA, Vector3 vB) => vA.x * vB.x + vA.y * vB.y + vA.z * vB.z;
 		public static float Distance(Vector3 vA, Vector3 vB) => (vA - vB).magnitude;
-		public static Vector3 Min(Vector3 vA, Vector3 vB) => new Vector3(Math.Min(vA.x, vB.x), Math.Min(vA.y, vB.y), Math.Min(vA.z, vB.z));
-		public static Vector3 Max(Vector3 vA, Vector3 vB) => new Vector3(Math.Max(vA.x, vB.x), Math.Max(vA.y, vB.y), Math.Max(vA.z, vB.z));
 
 		public static Vector3 Cross(Vector3 vA, Vector3 vB)
 		{
 			return new Vector3(vA.y * vB.z - vA.z * vB.y, vA.z * vB.x - vA.x * vB.z, vA.x * vB.y - vA.y * vB.x);
 		}
 
-		public static Vector3 Lerp(Vector3 vA, Vector3 vB, float fT)
-		{
-			fT = Mathf.Clamp01(fT);
-			return new Vector3(vA.x + (vB.x - vA.x) * fT, vA.y + (vB.y - vA.y) * fT, vA.z + (vB.z - vA.z) * fT);
-		}
-
 		public static Vector3 operator +(Vector3 vA, Vector3 vB) => new Vector3(vA.x + vB.x, vA.y + vB.y, vA.z + vB.z);
 		public static Vector3 operator -(Vector3 vA, Vector3 vB) => new Vector3(vA.x - vB.x, vA.y - vB.y, vA.z - vB.z);
 		public static Vector3 operator -(Vector3 vA) => new Vector3(-vA.x, -vA.y, -vA.z);
 		public static Vector3 operator *(Vector3 vA, float fD) => new Vector3(vA.x * fD, vA.y * fD, vA.z * fD);
-		public static Vector3 operator *(float fD, Vector3 vA) => new Vector3(vA.x * fD, vA.y * fD, vA.z * fD);
 		public static Vector3 operator /(Vector3 vA, float fD) => new Vector3(vA.x / fD, vA.y / fD, vA.z / fD);
 		public static bool operator ==(Vector3 vA, Vector3 vB) => (vA - vB).sqrMagnitude < 1e-10f;
 		public static bool operator !=(Vector3 vA, Vector3 vB) => !(vA == vB);
@@ -236,21 +139,6 @@ namespace UnityEngine
 			w = fW;
 		}
 
-		public static Vector4 zero => new Vector4(0.0f, 0.0f, 0.0f, 0.0f);
-
-		public float sqrMagnitude => x * x + y * y + z * z + w * w;
-
-		public static Vector4 operator +(Vector4 vA, Vector4 vB) => new Vector4(vA.x + vB.x, vA.y + vB.y, vA.z + vB.z, vA.w + vB.w);
-		public static Vector4 operator -(Vector4 vA, Vector4 vB) => new Vector4(vA.x - vB.x, vA.y - vB.y, vA.z - vB.z, vA.w - vB.w);
-		public static Vector4 operator *(Vector4 vA, float fD) => new Vector4(vA.x * fD, vA.y * fD, vA.z * fD, vA.w * fD);
-		public static bool operator ==(Vector4 vA, Vector4 vB) => (vA - vB).sqrMagnitude < 1e-10f;
-		public static bool operator !=(Vector4 vA, Vector4 vB) => !(vA == vB);
-
 		public static implicit operator Vector4(Vector3 vV) => new Vector4(vV.x, vV.y, vV.z, 0.0f);
-		public static implicit operator Vector3(Vector4 vV) => new Vector3(vV.x, vV.y, vV.z);
-
-		public override bool Equals(object rOther) => rOther is Vector4 vB && x.Equals(vB.x) && y.Equals(vB.y) && z.Equals(vB.z) && w.Equals(vB.w);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 	}
 }
