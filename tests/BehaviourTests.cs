@@ -7,14 +7,9 @@ using Xunit;
 /// </summary>
 public class BehaviourTests
 {
-	static T P<T>(object rObject, string sField)
-	{
-		return (T)Gallery.Private(rObject, sField);
-	}
-
 	static BrushTypeButton Button(int iIndex)
 	{
-		return P<List<BrushesPanel.BrushButton>>(GalleryScene.m_BrushesPanel, "m_BrushButtons")[iIndex].m_ButtonScript;
+		return Gallery.Private<List<BrushesPanel.BrushButton>>(GalleryScene.m_BrushesPanel, "m_BrushButtons")[iIndex].m_ButtonScript;
 	}
 
 	static void Near(Color rExpected, Color rActual)
@@ -40,7 +35,7 @@ public class BehaviourTests
 		Transform rTransform = rButton.transform;
 		float fZ = rTransform.localPosition.z;
 		Vector3 vScale = rTransform.localScale;
-		GameObject rDescription = P<GameObject>(rButton, "m_Description");
+		GameObject rDescription = Gallery.Private<GameObject>(rButton, "m_Description");
 		Assert.False(rDescription.activeSelf);
 
 		Gallery.Input("turn -35 0\nwait 0.034");
@@ -83,7 +78,7 @@ public class BehaviourTests
 		Gallery.Start(true);
 		Gallery.Run(0.1f);
 		BrushTypeButton rButton = Button(0);
-		Transform rDescription = P<GameObject>(rButton, "m_Description").transform;
+		Transform rDescription = Gallery.Private<GameObject>(rButton, "m_Description").transform;
 		rButton.SetDescriptionActive(true);
 		StandIn.RunFrame(0.1f);
 		Assert.Equal(1.0f, rDescription.localScale.z);

@@ -15,11 +15,6 @@ public class BrushTests
 	static readonly float[] m_Path = { 0.0f, 4.0f * (Mathf.Tan(-3.0f * Mathf.Deg2Rad) - Mathf.Tan(-6.0f * Mathf.Deg2Rad)),
 		-4.0f * Mathf.Tan(-6.0f * Mathf.Deg2Rad), 4.0f * (Mathf.Tan(3.0f * Mathf.Deg2Rad) - Mathf.Tan(-6.0f * Mathf.Deg2Rad)) };
 
-	static string Guid(int iId)
-	{
-		return string.Format("5ca1ab1e-0000-4000-8000-{0:x12}", iId);
-	}
-
 	static Transform Paint(int iCategory, int iIndex)
 	{
 		PointerScript.m_Instance.SetBrush(iCategory, iIndex);
@@ -44,7 +39,7 @@ public class BrushTests
 	static Mesh Finalized(Transform rStroke, float fSize)
 	{
 		Mesh rMesh = rStroke.GetComponent<MeshFilter>().sharedMesh;
-		int iQuads = (int)Gallery.Private(rStroke.GetComponent<BaseBrushScript>(), "m_QuadIndex");
+		int iQuads = Gallery.Private<int>(rStroke.GetComponent<BaseBrushScript>(), "m_QuadIndex");
 		Assert.InRange(iQuads, 3, 8);
 		Assert.Equal(Enumerable.Range(0, iQuads * 6), rMesh.triangles);
 		Assert.Equal(iQuads * 6, rMesh.vertexCount);
@@ -234,15 +229,15 @@ public class BrushTests
 		Gallery.Run(0.1f);
 		PointerScript rPointer = PointerScript.m_Instance;
 		rPointer.SetBrush(-1, 7);
-		Assert.Equal(Guid(8), rPointer.GetCurrentBrushGuid());
+		Assert.Equal(Gallery.BrushGuid(8), rPointer.GetCurrentBrushGuid());
 		rPointer.SetBrush(-1, 13);
-		Assert.Equal(Guid(14), rPointer.GetCurrentBrushGuid());
+		Assert.Equal(Gallery.BrushGuid(14), rPointer.GetCurrentBrushGuid());
 		rPointer.SetBrush(1, 4);
-		Assert.Equal(Guid(12), rPointer.GetCurrentBrushGuid());
+		Assert.Equal(Gallery.BrushGuid(12), rPointer.GetCurrentBrushGuid());
 		rPointer.SetBrush(-1, 14);
 		rPointer.SetBrush(2, 2);
 		rPointer.SetBrush(0, -1);
-		Assert.Equal(Guid(12), rPointer.GetCurrentBrushGuid());
+		Assert.Equal(Gallery.BrushGuid(12), rPointer.GetCurrentBrushGuid());
 	}
 
 	/// <summary>SetBrushSizeByPercent: 0 and 1 give the ends of the size range, and the percent carries to the next brush.</summary>

@@ -11,7 +11,7 @@ public class BrushesPanelTests
 {
 	static T P<T>(string sField)
 	{
-		return (T)Gallery.Private(GalleryScene.m_BrushesPanel, sField);
+		return Gallery.Private<T>(GalleryScene.m_BrushesPanel, sField);
 	}
 
 	static List<BrushesPanel.BrushButton> Buttons()
@@ -22,11 +22,6 @@ public class BrushesPanelTests
 	static string Text(int iRow)
 	{
 		return GalleryScene.m_BrushesPanel.m_InfoTexts[iRow].m_TextMesh.text;
-	}
-
-	static string Guid(int iId)
-	{
-		return string.Format("5ca1ab1e-0000-4000-8000-{0:x12}", iId);
 	}
 
 	static IEnumerable<int> Lit()
@@ -53,7 +48,7 @@ public class BrushesPanelTests
 		Assert.Equal(9, aButtons.Count);
 		Assert.Equal(new[] { "All Brushes", "Strokes", "Effects" }, aIcons.Take(3).Select(rIcon => rIcon.m_ButtonScript.m_ButtonDescription));
 		Assert.Equal(new[] { "Ink", "Marker", "Tape", "Ribbon", "Paper", "Wire" }, aButtons.Take(6).Select(rButton => rButton.m_ButtonScript.m_ButtonDescription));
-		Assert.Equal(Guid(1), PointerScript.m_Instance.GetCurrentBrushGuid());
+		Assert.Equal(Gallery.BrushGuid(1), PointerScript.m_Instance.GetCurrentBrushGuid());
 
 		Color rPaint = new Color(0.0f, 0.5f, 1.0f);
 		PointerScript.m_Instance.SetColor(rPaint);
@@ -85,7 +80,7 @@ public class BrushesPanelTests
 
 		PointAt(aButtons[2].m_GameObject.transform.position);
 		Gallery.Input("press\nwait 0.034\nrelease\nwait 0.1");
-		Assert.Equal(Guid(10), PointerScript.m_Instance.GetCurrentBrushGuid());
+		Assert.Equal(Gallery.BrushGuid(10), PointerScript.m_Instance.GetCurrentBrushGuid());
 		Assert.Equal("Smoke", Text(1));
 		Assert.Equal(new[] { 2 }, Lit());
 	}

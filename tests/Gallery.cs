@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -48,20 +49,37 @@ static class Gallery
 
 	public static AppStateMachine.AppState State
 	{
-		get { return (AppStateMachine.AppState)Private(AppStateMachine.m_Instance, "m_CurrentAppState"); }
+		get { return Private<AppStateMachine.AppState>(AppStateMachine.m_Instance, "m_CurrentAppState"); }
 	}
 
-	public static object Private(object rObject, string sField)
+	public static T Private<T>(object rObject, string sField)
 	{
 		for (Type tType = rObject.GetType(); tType != null; tType = tType.BaseType)
 		{
 			FieldInfo rField = tType.GetField(sField, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
 			if (rField != null)
 			{
-				return rField.GetValue(rObject);
+				return (T)rField.GetValue(rObject);
 			}
 		}
 		throw new ArgumentException(sField);
+	}
+
+	/// <summary>
+	/// The meshes of the sketch shown under the canvas.
+	/// </summary>
+	public static MeshFilter[] Shown()
+	{
+		Transform rParent = GalleryScene.m_Canvas.Cast<Transform>().First(rChild => rChild.name == "ImportObject");
+		return rParent.Cast<Transform>().Select(rObject => rObject.GetComponent<MeshFilter>()).ToArray();
+	}
+
+	/// <summary>
+	/// The guid the start's catalog gives its brush number iId.
+	/// </summary>
+	public static string BrushGuid(int iId)
+	{
+		return string.Format("5ca1ab1e-0000-4000-8000-{0:x12}", iId);
 	}
 
 	public static string[] OutputLines()

@@ -7,11 +7,6 @@ using Xunit;
 /// </summary>
 public class GazePanelTests
 {
-	static T P<T>(object rObject, string sField)
-	{
-		return (T)Gallery.Private(rObject, sField);
-	}
-
 	static void Near(Color rExpected, Color rActual)
 	{
 		Assert.True(Mathf.Abs(rExpected.r - rActual.r) + Mathf.Abs(rExpected.g - rActual.g) + Mathf.Abs(rExpected.b - rActual.b) < 1e-3f, rExpected + " != " + rActual);
@@ -34,7 +29,7 @@ public class GazePanelTests
 		PointerScript rPointer = PointerScript.m_Instance;
 		Gallery.Input("turn 35 0\nwait 0.3");
 		Assert.Same(rPanel, Active());
-		Assert.Same(P<Texture2D>(rSelector, "m_HSLColorTexture"), rSelector.renderer.material.mainTexture);
+		Assert.Same(Gallery.Private<Texture2D>(rSelector, "m_HSLColorTexture"), rSelector.renderer.material.mainTexture);
 		Assert.Same(rToggle.m_ColorSpaceRGBTexture, rToggle.renderer.material.mainTexture);
 
 		Color rGrey = rSelector.GetColorFromPosition(rHighlight.position, false);
@@ -44,7 +39,7 @@ public class GazePanelTests
 		Near(rSelector.GetColorFromPosition(rHighlight.position, false), rLighter);
 
 		Gallery.Input("mouse 0 40\npress\nwait 0.1\nrelease\nwait 0.1");
-		Assert.Same(P<Texture2D>(rSelector, "m_RGBColorTexture"), rSelector.renderer.material.mainTexture);
+		Assert.Same(Gallery.Private<Texture2D>(rSelector, "m_RGBColorTexture"), rSelector.renderer.material.mainTexture);
 		Assert.Same(rToggle.m_ColorSpaceHSLTexture, rToggle.renderer.material.mainTexture);
 
 		Color rBlueish = rPointer.GetCurrentColor();
@@ -61,9 +56,9 @@ public class GazePanelTests
 
 		Assert.Equal(0.0f, rSelector.transform.InverseTransformPoint(rPointer.transform.position).z, 2);
 		Assert.True(Vector3.Dot(rPointer.transform.forward, -rSelector.transform.forward) > 0.999f);
-		Assert.True(P<Renderer>(rPanel, "m_ColorSwatchCurrentRenderer").enabled);
-		Assert.True(P<Renderer>(rPanel, "m_ColorSwatchPreviousRenderer").enabled);
-		Assert.True(P<Renderer>(rPanel, "m_PanelDescriptionRenderer").enabled);
+		Assert.True(Gallery.Private<Renderer>(rPanel, "m_ColorSwatchCurrentRenderer").enabled);
+		Assert.True(Gallery.Private<Renderer>(rPanel, "m_ColorSwatchPreviousRenderer").enabled);
+		Assert.True(Gallery.Private<Renderer>(rPanel, "m_PanelDescriptionRenderer").enabled);
 	}
 
 	/// <summary>Job 2: the brushes panel takes the gaze and the mouse moves the pointer on it.</summary>
@@ -90,7 +85,7 @@ public class GazePanelTests
 		{
 			BaseGazePanel rPanel = aPanels[iPanel];
 			AudioSource rAudio = rPanel.GetComponent<AudioSource>();
-			Renderer rDescription = P<Renderer>(rPanel, "m_PanelDescriptionRenderer");
+			Renderer rDescription = Gallery.Private<Renderer>(rPanel, "m_PanelDescriptionRenderer");
 			Assert.False(rDescription.enabled);
 			// The brushes panel announces its category with an item sound right after the panel's
 			// own; the stand-in keeps only the last one-shot, so the announcement is left out.
@@ -148,12 +143,12 @@ public class GazePanelTests
 		BrushesPanel rPanel = GalleryScene.m_BrushesPanel;
 		Gallery.Input("turn -35 0\nwait 0.5\nmouse 500 -500\nwait 0.034");
 		Vector3 vBounds = rPanel.GetBounds();
-		Vector3 vOffset = P<Vector3>(rPanel, "m_PointerOffset");
+		Vector3 vOffset = Gallery.Private<Vector3>(rPanel, "m_PointerOffset");
 		Assert.Equal(vBounds.x, vOffset.x, 4);
 		Assert.Equal(-vBounds.y, vOffset.y, 4);
 		rPanel.m_ClampToBounds = false;
 		Gallery.Input("mouse 100 0\nwait 0.034");
-		Assert.Equal(vBounds.x + 1.0f, P<Vector3>(rPanel, "m_PointerOffset").x, 4);
+		Assert.Equal(vBounds.x + 1.0f, Gallery.Private<Vector3>(rPanel, "m_PointerOffset").x, 4);
 	}
 
 	/// <summary>Rule: a colour highlight off the HSL disk is pulled in to radius 0.49 in its direction and reads an opaque colour.</summary>
@@ -186,10 +181,10 @@ public class GazePanelTests
 		for (int iFrame = 0; iFrame < 4; ++iFrame)
 		{
 			Gallery.Run(Gallery.m_Step);
-			Assert.True(P<bool>(rPanel, "m_RGB"));
+			Assert.True(Gallery.Private<bool>(rPanel, "m_RGB"));
 		}
 		Gallery.Input("release\nwait 0.1\npress\nwait 0.2");
-		Assert.False(P<bool>(rPanel, "m_RGB"));
+		Assert.False(Gallery.Private<bool>(rPanel, "m_RGB"));
 	}
 
 	/// <summary>Rule: depenetration changes only this panel's velocity, along the line between the centres.</summary>
@@ -203,13 +198,13 @@ public class GazePanelTests
 		rThis.transform.position = rOther.transform.position + new Vector3(0.3f, 0.2f, 0.1f);
 		rThis.InitForCollisionDetection();
 		rOther.InitForCollisionDetection();
-		Vector3 vBefore = P<Vector3>(rThis, "m_PositioningVelocity");
-		Vector3 vOtherBefore = P<Vector3>(rOther, "m_PositioningVelocity");
+		Vector3 vBefore = Gallery.Private<Vector3>(rThis, "m_PositioningVelocity");
+		Vector3 vOtherBefore = Gallery.Private<Vector3>(rOther, "m_PositioningVelocity");
 		rThis.CalculateDepenetration(ref rOther);
-		Vector3 vPush = P<Vector3>(rThis, "m_PositioningVelocity") - vBefore;
+		Vector3 vPush = Gallery.Private<Vector3>(rThis, "m_PositioningVelocity") - vBefore;
 		Vector3 vCentres = (rThis.transform.position - rOther.transform.position).normalized;
 		Assert.True(vPush.magnitude > 0.1f);
 		Assert.True(Vector3.Dot(vPush.normalized, vCentres) > 0.9999f);
-		Assert.Equal(vOtherBefore, P<Vector3>(rOther, "m_PositioningVelocity"));
+		Assert.Equal(vOtherBefore, Gallery.Private<Vector3>(rOther, "m_PositioningVelocity"));
 	}
 }

@@ -22,12 +22,6 @@ public class SketchTests
 		Gallery.RunUntil(() => Gallery.State == AppState.Standard, 30.0f);
 	}
 
-	static MeshFilter[] Shown()
-	{
-		Transform rParent = GalleryScene.m_Canvas.Cast<Transform>().First(rChild => rChild.name == "ImportObject");
-		return rParent.Cast<Transform>().Select(rObject => rObject.GetComponent<MeshFilter>()).ToArray();
-	}
-
 	static int Placed(IEnumerable<MeshFilter> aFilters)
 	{
 		return aFilters.Sum(rFilter => rFilter.sharedMesh.vertices.Count(vPos => vPos != Vector3.zero));
@@ -90,7 +84,7 @@ public class SketchTests
 		Gallery.Run(0.1f);
 		AppStateMachine.m_Instance.m_LoadingInterval = 0.01f;
 		Show("Gallery1");
-		MeshFilter[] aFirst = Shown();
+		MeshFilter[] aFirst = Gallery.Shown();
 		Assert.Equal(Total(aFirst), Placed(aFirst));
 
 		Request("Gallery2");
@@ -101,7 +95,7 @@ public class SketchTests
 		Gallery.RunUntil(() => Gallery.State == AppState.Standard, 30.0f);
 		Assert.Equal("Loaded!", Gallery.OutputLines().Last());
 		Assert.Same(OutputWindowScript.m_Instance.m_SpecialSound, OutputWindowScript.m_Instance.GetComponent<AudioSource>().lastOneShotClip);
-		Assert.Equal(3, Shown().Length);
+		Assert.Equal(3, Gallery.Shown().Length);
 
 		Show("NoSuchSketch");
 		Assert.Equal(new[] { "Loading...", "Failed to load." }, Gallery.OutputLines().Skip(Gallery.OutputLines().Length - 2));
@@ -120,7 +114,7 @@ public class SketchTests
 		Gallery.Run(0.1f);
 		Request("Gallery3");
 		Gallery.RunUntil(() => Gallery.State == AppState.ImportingShow, 10.0f);
-		MeshFilter[] aShown = Shown();
+		MeshFilter[] aShown = Gallery.Shown();
 		Assert.Equal(new[] { 288, 204, 96 }, aShown.Select(rFilter => rFilter.sharedMesh.vertexCount));
 		Assert.Equal(new[] { "Ink", "Marker", "Glow" }, aShown.Select(rFilter => rFilter.renderer.material.name));
 		Material rInk = aShown[0].renderer.material;
@@ -235,7 +229,7 @@ public class SketchTests
 		Gallery.Run(0.1f);
 		Vector3 vHome = GalleryScene.m_Canvas.position;
 		Show("Gallery2");
-		MeshFilter[] aShown = Shown();
+		MeshFilter[] aShown = Gallery.Shown();
 		Assert.Equal(3, aShown.Length);
 		Assert.Equal(0, aShown[2].sharedMesh.vertexCount);
 		MeshFilter[] aWhole = aShown.Take(2).ToArray();

@@ -8,22 +8,6 @@ using AppState = AppStateMachine.AppState;
 
 public class StartTests
 {
-	static MeshFilter[] Shown()
-	{
-		List<MeshFilter> aFilters = new List<MeshFilter>();
-		foreach (Transform rChild in GalleryScene.m_Canvas)
-		{
-			if (rChild.name == "ImportObject")
-			{
-				foreach (Transform rObject in rChild)
-				{
-					aFilters.Add(rObject.GetComponent<MeshFilter>());
-				}
-			}
-		}
-		return aFilters.ToArray();
-	}
-
 	static bool All(MeshFilter[] aFilters, bool bPlaced)
 	{
 		return aFilters.All(rFilter => rFilter.sharedMesh.vertices.All(vPos => (vPos != Vector3.zero) == bPlaced));
@@ -56,7 +40,7 @@ public class StartTests
 		Assert.StartsWith("Version: ", asLines[0]);
 		Assert.Equal(new[] { "Loaded!" }, asLines.Skip(2).Where(sLine => sLine != "Loading..."));
 		Assert.Equal(AppState.Standard, Gallery.State);
-		MeshFilter[] aShown = Shown();
+		MeshFilter[] aShown = Gallery.Shown();
 		Assert.NotEmpty(aShown);
 		Assert.All(aShown, rFilter => Assert.True(rFilter.sharedMesh.vertexCount > 0));
 	}
@@ -114,7 +98,7 @@ public class StartTests
 			}
 			else if (eState == AppState.IntroSequencePause)
 			{
-				aShown = Shown();
+				aShown = Gallery.Shown();
 				Assert.True(All(aShown, true), "intro not fully drawn");
 				aCounts.Add(aShown.Select(rFilter => rFilter.sharedMesh.vertexCount).ToArray());
 				fLength = aCounts.Count == 1 ? Length(aShown) : fLength;
@@ -147,7 +131,7 @@ public class StartTests
 		Gallery.Run(0.2f);
 		Assert.Equal(AppStateMachine.AppState.Standard, Gallery.State);
 		Assert.Equal("", OutputWindowScript.m_Instance.m_Text.text ?? "");
-		Assert.Empty(Shown());
+		Assert.Empty(Gallery.Shown());
 		Assert.Equal(Color.white, PointerScript.m_Instance.GetCurrentColor());
 	}
 }

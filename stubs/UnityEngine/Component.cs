@@ -33,11 +33,6 @@ namespace UnityEngine
 			{
 				return;
 			}
-			MonoBehaviour rBehaviour = this as MonoBehaviour;
-			if ((object)rBehaviour != null && rBehaviour.m_Awoken)
-			{
-				StandIn.Send(rBehaviour, "OnDestroy");
-			}
 			m_IsDestroyed = true;
 			m_GameObject.m_Components.Remove(this);
 		}

@@ -96,7 +96,7 @@ namespace UnityEngine
 		string[] m_asPropertyNames;
 
 		// Stand-in constructor: a shader declaring the given property names.
-		public Shader(string sName, string[] asPropertyNames)
+		internal Shader(string sName, string[] asPropertyNames)
 		{
 			name = sName;
 			m_asPropertyNames = asPropertyNames == null ? new string[0] : (string[])asPropertyNames.Clone();

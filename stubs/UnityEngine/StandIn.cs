@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -228,7 +227,7 @@ namespace UnityEngine
 			}
 			Type tType = rValue.GetType();
 			Array aSource = rValue as Array;
-			if (aSource != null && aSource.Rank == 1)
+			if (aSource != null)
 			{
 				Array aCopy = Array.CreateInstance(tType.GetElementType(), aSource.Length);
 				for (int iIndex = 0; iIndex < aSource.Length; ++iIndex)
@@ -236,10 +235,6 @@ namespace UnityEngine
 					aCopy.SetValue(CopyValue(aSource.GetValue(iIndex), rMap), iIndex);
 				}
 				return aCopy;
-			}
-			if (aSource != null)
-			{
-				return aSource.Clone();
 			}
 			if (rValue is IList)
 			{
@@ -250,8 +245,7 @@ namespace UnityEngine
 				}
 				return rList;
 			}
-			object rCopy = tType.GetConstructor(kDeclared & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(tType, true) : RuntimeHelpers.GetUninitializedObject(tType);
+			object rCopy = Activator.CreateInstance(tType, true);
 			CopyFields(rValue, rCopy, rMap);
 			return rCopy;
 		}

@@ -44,7 +44,7 @@ namespace UnityEngine
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
-		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 
 		public Transform root
 		{
@@ -63,20 +63,17 @@ namespace UnityEngine
 		public Transform GetChild(int iIndex) { return m_Children[iIndex]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
-		// With bWorldPositionStays the world position and rotation are kept, and the scale as far
-		// as an axis-aligned scale can express it.
-		public void SetParent(Transform rParent, bool bWorldPositionStays)
+		// The world position and rotation are kept, and the scale as far as an axis-aligned scale
+		// can express it.
+		void SetParent(Transform rParent)
 		{
 			Vector3 vPosition = position;
 			Quaternion qRotation = rotation;
 			Vector3 vScale = lossyScale;
 			Link(rParent);
-			if (bWorldPositionStays)
-			{
-				position = vPosition;
-				rotation = qRotation;
-				m_LocalScale = m_Parent == null ? vScale : Divide(vScale, m_Parent.lossyScale);
-			}
+			position = vPosition;
+			rotation = qRotation;
+			m_LocalScale = m_Parent == null ? vScale : Divide(vScale, m_Parent.lossyScale);
 			gameObject.AwakeTree();
 		}
 
@@ -113,14 +110,12 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 vDirection) { return rotation * vDirection; }
 
-		public void LookAt(Vector3 vTarget) { LookAt(vTarget, Vector3.up); }
-
-		public void LookAt(Vector3 vTarget, Vector3 vUp)
+		public void LookAt(Vector3 vTarget)
 		{
 			Vector3 vDirection = vTarget - position;
 			if (vDirection.sqrMagnitude > 0.0f)
 			{
-				rotation = Quaternion.LookRotation(vDirection, vUp);
+				rotation = Quaternion.LookRotation(vDirection);
 			}
 		}
 
