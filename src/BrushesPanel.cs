@@ -538,8 +538,8 @@ public class BrushesPanel : BaseGazePanel
 	}
 
 	/// <summary>
-	/// In All Brushes mode the index runs through the categories in catalog order, and null is
-	/// returned past the total. Otherwise the index goes straight into the category list.
+	/// In All Brushes mode the index runs through the categories in catalog order. Otherwise the
+	/// index goes straight into the category list. Either way null is returned past the end.
 	/// </summary>
 	private BrushCatalog.Brush GetBrushByIndex(int iIndex)
 	{
@@ -558,7 +558,7 @@ public class BrushesPanel : BaseGazePanel
 				}
 			}
 		}
-		else
+		else if (iIndex < rCategories[m_ActiveCategory].m_Brushes.Count)
 		{
 			return rCategories[m_ActiveCategory].m_Brushes[iIndex];
 		}

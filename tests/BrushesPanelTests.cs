@@ -149,4 +149,16 @@ public class BrushesPanelTests
 		Assert.Empty(Lit());
 		Assert.Equal("Paper", Text(1));
 	}
+	/// <summary>Issue 11: a category with fewer brushes than the grid's buttons reopens after a glance away; the pointer keeps its brush.</summary>
+	[Fact]
+	public void ShortCategoryReopensAfterGlanceAway()
+	{
+		Gallery.Start(true);
+		Gallery.Input("wait 0.3\nturn -35 0\nwait 0.3\nmouse 77 55\npress\nwait 0.1\nrelease\nwait 0.6");
+		Assert.Equal("Effects", Text(0));
+		Gallery.Input("turn 0 0\nwait 0.2\nturn -35 0\nwait 0.3");
+		Assert.Same(GalleryScene.m_BrushesPanel, SketchControlsScript.m_Instance.GetActivePanel());
+		Assert.Equal("Effects", Text(0));
+		Assert.Equal(Gallery.BrushGuid(1), PointerScript.m_Instance.GetCurrentBrushGuid());
+	}
 }
