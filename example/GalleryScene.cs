@@ -198,6 +198,8 @@ public static class GalleryScene
 		Rend(rPointer, "PanelPointer");
 		rPanel.m_CustomPointerPrefab = rPointer;
 		GameObject rInput = StandIn.CreatePrefab("InputIndicator");
+		// The indicator grows from scale zero.
+		rInput.transform.localScale = Vector3.zero;
 		Rend(rInput, "InputIndicator");
 		InputIndicatorBehavior rIndicator = rInput.AddComponent<InputIndicatorBehavior>();
 		rIndicator.m_MaxScale = 0.2f;
@@ -222,6 +224,7 @@ public static class GalleryScene
 		rPanel.m_DescriptionOpenAngle = 0.0f;
 		rPanel.m_GazeHighlightActiveColor = new Color(0.4f, 0.8f, 1.0f);
 		rPanel.m_GazeHighlightInactiveColor = new Color(0.3f, 0.3f, 0.3f);
+		rPanel.m_Border.sharedMaterial.color = rPanel.m_GazeHighlightInactiveColor;
 		rPanel.m_Decor = new GameObject[0];
 		rPanel.m_ClampToBounds = true;
 		rPanel.m_PointerBounds = new Vector3(1.5f, 1.3f, 0.0f);
@@ -303,7 +306,13 @@ public static class GalleryScene
 	{
 		ColorPickerPanel rPanel = MakePanel<ColorPickerPanel>("ColorPickerPanel", 35.0f, "Colors", 1);
 		Transform rMesh = rPanel.m_Mesh.transform;
-		rPanel.m_ColorPickerSelector = Part<ColorPickerSelector>("Selector", rMesh, new Vector3(0.0f, 0.0f, -0.02f), new Vector3(0.9f, 0.9f, 0.01f));
+		// The selector is a slice through a colour volume before the panel: the volume's local y
+		// runs along the panel's depth toward the viewer, so the slider moves the selector nearer
+		// or farther, up to 0.2 units from the volume's centre, while the selector faces the viewer.
+		GameObject rVolume = Make("SelectorVolume", rMesh, new Vector3(0.0f, 0.0f, -0.22f), new Vector3(1.0f, 0.2f, 1.0f));
+		rVolume.transform.localRotation = Quaternion.Euler(-90.0f, 0.0f, 0.0f);
+		rPanel.m_ColorPickerSelector = Part<ColorPickerSelector>("Selector", rVolume.transform, Vector3.zero, new Vector3(0.9f, 0.9f, 0.01f));
+		rPanel.m_ColorPickerSelector.transform.localRotation = Quaternion.Euler(90.0f, 0.0f, 0.0f);
 		// The selector is a flat quad: the picker reads it as a unit square in its own plane.
 		((BoxCollider)rPanel.m_ColorPickerSelector.collider).size = new Vector3(1.0f, 1.0f, 0.0f);
 		rPanel.m_ColorPickerSlider = Part<ColorPickerSlider>("Slider", rMesh, new Vector3(0.55f, 0.0f, -0.02f), new Vector3(0.1f, 0.9f, 0.01f));

@@ -61,6 +61,32 @@ public class GazePanelTests
 		Assert.True(Gallery.Private<Renderer>(rPanel, "m_PanelDescriptionRenderer").enabled);
 	}
 
+	/// <summary>Issue 12: after the slider moves, a pick reads the colour under the pointer at the slider's luminosity, and the selector stays within the panel's face.</summary>
+	[Fact]
+	public void PickAfterSliderMoveReadsColourUnderPointer()
+	{
+		Gallery.Start(true);
+		ColorPickerPanel rPanel = GalleryScene.m_ColorPickerPanel;
+		Transform rMesh = rPanel.m_Mesh.transform;
+		Transform rSelector = rPanel.m_ColorPickerSelector.transform;
+		Gallery.Input("turn 35 0\nwait 0.3\nmouse -20 -20\npress\nwait 0.1\nrelease\nmouse 75 55\npress\nwait 0.1\nrelease");
+		Gallery.Input("mouse -40 -55\npress\nwait 0.1\nrelease\nwait 0.034");
+
+		// The disk is drawn centred on the panel's face, a hue angle clockwise from up.
+		Vector3 vOnFace = rMesh.InverseTransformPoint(PointerScript.m_Instance.transform.position) / rSelector.lossyScale.x;
+		float fAngle = Vector2.Angle(Vector2.up, new Vector2(vOnFace.x, vOnFace.y));
+		HSLColor rExpected = new HSLColor();
+		rExpected.m_Hue = (vOnFace.x < 0.0f ? 360.0f - fAngle : fAngle) / 60.0f;
+		rExpected.m_Saturation = new Vector2(vOnFace.x, vOnFace.y).magnitude / 0.5f;
+		rExpected.m_Luminosity = rPanel.m_ColorPickerSlider.GetYFromPosition(rPanel.m_CurrentSliderHighlight.transform.position);
+		Assert.InRange(rExpected.m_Luminosity, 0.8, 0.95);
+		Color rColor = PointerScript.m_Instance.GetCurrentColor();
+		Color rWanted = rExpected.ToRGB();
+		Assert.True(Mathf.Abs(rWanted.r - rColor.r) + Mathf.Abs(rWanted.g - rColor.g) + Mathf.Abs(rWanted.b - rColor.b) < 0.03f, rWanted + " != " + rColor);
+		Vector3 vCentre = rMesh.InverseTransformPoint(rSelector.position);
+		Assert.True(Mathf.Abs(vCentre.x) < 0.8f && Mathf.Abs(vCentre.y) < 0.7f, "selector left the face at " + vCentre);
+	}
+
 	/// <summary>Job 2: the brushes panel takes the gaze and the mouse moves the pointer on it.</summary>
 	[Fact]
 	public void BrushesPanelTakesGazeAndMouse()
@@ -87,6 +113,7 @@ public class GazePanelTests
 			AudioSource rAudio = rPanel.GetComponent<AudioSource>();
 			Renderer rDescription = Gallery.Private<Renderer>(rPanel, "m_PanelDescriptionRenderer");
 			Assert.False(rDescription.enabled);
+			Near(rPanel.m_GazeHighlightInactiveColor, rPanel.m_Border.material.GetColor("_Color"));
 			// The brushes panel announces its category with an item sound right after the panel's
 			// own; the stand-in keeps only the last one-shot, so the announcement is left out.
 			typeof(BrushesPanel).GetField("m_ActiveCategoryName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GalleryScene.m_BrushesPanel, null);
@@ -104,6 +131,7 @@ public class GazePanelTests
 			Object[] aIndicators = Object.FindObjectsOfType(typeof(InputIndicatorBehavior));
 			Assert.Single(aIndicators);
 			Transform rIndicator = ((Component)aIndicators[0]).transform;
+			Assert.True(rIndicator.localScale.x < 0.05f);
 			Gallery.Run(0.1f);
 			Assert.InRange(rIndicator.localScale.x, 0.05f, 0.19f);
 			Gallery.Run(0.3f);
