@@ -15,6 +15,7 @@ public static class Program
 {
 	const float m_Step = 1.0f / 30.0f;
 	static string[] m_ShownLines = new string[0];
+	static int m_PrintedTextSets;
 	static bool m_bTriggerPending;
 
 	public static int Main(string[] asArgs)
@@ -108,38 +109,17 @@ public static class Program
 		}
 	}
 
-	// The window keeps its last few lines: the new ones are those past the longest overlap.
+	// The window keeps its last few lines and sets its text once a line: each new set is a new line.
 	static void PrintNewLines()
 	{
-		string sText = OutputWindowScript.m_Instance.m_Text.text;
-		string[] asLines = string.IsNullOrEmpty(sText) ? new string[0] : sText.Split('\n');
-		int iNew = 0;
-		while (iNew < asLines.Length && !Overlaps(asLines, asLines.Length - iNew))
-		{
-			++iNew;
-		}
-		for (int iLine = asLines.Length - iNew; iLine < asLines.Length; ++iLine)
+		TextMesh rText = OutputWindowScript.m_Instance.m_Text;
+		string[] asLines = string.IsNullOrEmpty(rText.text) ? new string[0] : rText.text.Split('\n');
+		for (int iLine = Math.Max(0, asLines.Length - (rText.textSets - m_PrintedTextSets)); iLine < asLines.Length; ++iLine)
 		{
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0,5:0.0}s] {1}", Time.time, asLines[iLine]));
 		}
+		m_PrintedTextSets = rText.textSets;
 		m_ShownLines = asLines;
-	}
-
-	// Whether the first iCount lines are the last iCount lines shown before.
-	static bool Overlaps(string[] asLines, int iCount)
-	{
-		if (iCount > m_ShownLines.Length)
-		{
-			return false;
-		}
-		for (int iLine = 0; iLine < iCount; ++iLine)
-		{
-			if (asLines[iLine] != m_ShownLines[m_ShownLines.Length - iCount + iLine])
-			{
-				return false;
-			}
-		}
-		return true;
 	}
 
 	static void Report()

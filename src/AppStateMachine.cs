@@ -90,6 +90,11 @@ public class AppStateMachine : MonoBehaviour
 		return (m_CurrentAppState == AppState.ImportingShow);
 	}
 
+	public bool IsStandard()
+	{
+		return (m_CurrentAppState == AppState.Standard);
+	}
+
 	/// <summary>
 	/// The intro's pause and show phases return true here, so a viewer import can interrupt the
 	/// intro there.

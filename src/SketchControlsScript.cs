@@ -216,9 +216,9 @@ public class SketchControlsScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With no panel in the gaze and the gallery idle, the pointer sits on the sketch surface and
-	/// the trigger paints: a stroke begins on the first held frame, follows the pointer on each
-	/// held frame and ends on release or when painting stops being allowed.
+	/// With no panel in the gaze and the app in its Standard state, the pointer sits on the sketch
+	/// surface and the trigger paints: a stroke begins on the first held frame, follows the pointer
+	/// on each held frame and ends on release or when painting stops being allowed.
 	/// </summary>
 	void UpdatePainting()
 	{
@@ -227,7 +227,7 @@ public class SketchControlsScript : MonoBehaviour
 		bool bPaint = false;
 		Vector3 vSurfaceNormal = -m_SketchSurface.transform.forward;
 
-		if (m_ActivePanel == null && !rApp.IsAppStarting() && !rApp.IsImporting())
+		if (m_ActivePanel == null && rApp.IsStandard())
 		{
 			RaycastHit rHit;
 			Ray rViewRay = new Ray(m_Head.position, m_Head.forward);

@@ -680,8 +680,6 @@ public class SketchMemoryScript : MonoBehaviour
 	public void RequestAsyncImport( string sFilename , bool bFromResources )
 	{
 		ClearImportedObjects();
-		// The old strokes go with their objects, so a failed import leaves nothing to rewind.
-		m_ImportedStrokes = null;
 
 		m_CurrentImportingState = ImportingState.Importing;
 
@@ -714,7 +712,7 @@ public class SketchMemoryScript : MonoBehaviour
 
 		if (!bOpened)
 		{
-			m_CurrentImportingState = ImportingState.Failed;
+			FailAsyncImport();
 			return;
 		}
 
@@ -762,8 +760,8 @@ public class SketchMemoryScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closes whichever streams were opened and marks the import Failed, so IsAsyncImportFinished
-	/// also returns true.
+	/// Closes whichever streams were opened, drops the strokes so that a failed import leaves
+	/// nothing to rewind, and marks the import Failed, so IsAsyncImportFinished also returns true.
 	/// </summary>
 	static void FailAsyncImport()
 	{
@@ -782,6 +780,7 @@ public class SketchMemoryScript : MonoBehaviour
 			m_File.Close();
 		}
 
+		m_ImportedStrokes = null;
 		m_CurrentImportingState = ImportingState.Failed;
 	}
 

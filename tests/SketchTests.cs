@@ -33,13 +33,24 @@ public class SketchTests
 		return Mathf.Abs(cD.r) + Mathf.Abs(cD.g) + Mathf.Abs(cD.b) + Mathf.Abs(cD.a) < 1e-3f;
 	}
 
+	static bool OnNewestQuad(MeshFilter[] aShown)
+	{
+		Vector3 vPointer = PointerScript.m_Instance.transform.position;
+		return aShown.Any(rFilter =>
+		{
+			Vector3[] aVerts = rFilter.sharedMesh.vertices;
+			int iLast = Array.FindLastIndex(aVerts, vPos => vPos != Vector3.zero);
+			return iLast >= 0 && (rFilter.transform.TransformPoint(aVerts[iLast / 6 * 6]) - vPointer).magnitude < 1e-3f;
+		});
+	}
+
 	static int Total(IEnumerable<MeshFilter> aFilters)
 	{
 		return aFilters.Sum(rFilter => rFilter.sharedMesh.vertexCount);
 	}
 
 	// A sketch file with one object and one stroke of six zero verts; the counts may overrun it.
-	static string WriteSketch(int iObjects, int iObjectVerts, int iTextureBytes, int iStrokes, int iLights)
+	static string WriteSketch(int iObjects, int iObjectVerts, int iTextureBytes, int iStrokes, int iLights, int iStrokeObject = 0)
 	{
 		string sPath = Path.GetTempFileName();
 		using (BinaryWriter rWriter = new BinaryWriter(File.Create(sPath)))
@@ -56,7 +67,7 @@ public class SketchTests
 			}
 			rWriter.Write(0L);
 			rWriter.Write(iStrokes);
-			rWriter.Write(0);
+			rWriter.Write(iStrokeObject);
 			rWriter.Write(6);
 			rWriter.Write(new byte[52 * 6]);
 			rWriter.Write(iLights);
@@ -145,13 +156,7 @@ public class SketchTests
 				Assert.False(Near(Color.black, rCamera.backgroundColor) || Near(new Color(0.03f, 0.02f, 0.02f), rCamera.backgroundColor));
 			}
 			iPlaced = iNow;
-			Vector3 vPointer = PointerScript.m_Instance.transform.position;
-			Assert.True(Gallery.State != AppState.ImportingShow || iNow == iTotal || aShown.Any(rFilter =>
-			{
-				Vector3[] aVerts = rFilter.sharedMesh.vertices;
-				int iLast = Array.FindLastIndex(aVerts, vPos => vPos != Vector3.zero);
-				return iLast >= 0 && (rFilter.transform.TransformPoint(aVerts[iLast / 6 * 6]) - vPointer).magnitude < 1e-3f;
-			}), "pointer not on the newest quad");
+			Assert.True(Gallery.State != AppState.ImportingShow || iNow == iTotal || OnNewestQuad(aShown), "pointer not on the newest quad");
 		}
 		Assert.Equal(iTotal, Placed(aShown));
 		float fLength = aShown.Sum(rFilter =>
@@ -206,6 +211,11 @@ public class SketchTests
 		{
 			Show("Gallery1");
 			Assert.Equal("Loaded!", Gallery.OutputLines().Last());
+			// Issue 13: a sketch that fails inside its strokes, at an object index out of range.
+			Assert.True(ImportFails(WriteSketch(1, 6, 0, 1, 2, 5)));
+			Show("Gallery2");
+			Assert.Equal("Loaded!", Gallery.OutputLines().Last());
+			Assert.Equal(Total(Gallery.Shown()), Placed(Gallery.Shown()));
 		}
 		finally
 		{
@@ -215,6 +225,34 @@ public class SketchTests
 			SpinWait.SpinUntil(rMemory.IsAsyncImportFinished, 5000);
 			File.Delete(sPath);
 		}
+	}
+
+	/// <summary>
+	/// Issue 13: the intro's playback keeps the pointer: it stays on the newest quad on every drawing
+	/// frame, and a trigger held through the intro paints nothing.
+	/// </summary>
+	[Fact]
+	public void IntroKeepsPointerAndIgnoresTrigger()
+	{
+		Gallery.Start(false);
+		Gallery.Input("press");
+		int iDrawingFrames = 0;
+		for (int iPauses = 0; iPauses < 2; )
+		{
+			AppState eBefore = Gallery.State;
+			Gallery.Run(Gallery.m_Step);
+			Assert.True(Time.time < 30.0f, "intro stalled");
+			MeshFilter[] aShown = Gallery.Shown();
+			if (Gallery.State == AppState.IntroSequenceShow && Placed(aShown) > 0 && Placed(aShown) < Total(aShown))
+			{
+				Assert.True(OnNewestQuad(aShown), "pointer not on the newest quad");
+				++iDrawingFrames;
+			}
+			iPauses += (Gallery.State == AppState.IntroSequencePause && eBefore != AppState.IntroSequencePause) ? 1 : 0;
+		}
+		Gallery.Input("turn 5 3\nwait 0.5\nrelease\nwait 0.1");
+		Assert.True(iDrawingFrames > 30);
+		Assert.DoesNotContain(GalleryScene.m_Canvas.Cast<Transform>(), rChild => rChild.name != "ImportObject" && rChild.GetComponent<MeshFilter>() != null);
 	}
 
 	/// <summary>

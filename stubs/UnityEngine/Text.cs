@@ -4,8 +4,12 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		string m_Text = "";
+		int m_TextSets;
 
-		public string text { get { return m_Text; } set { m_Text = value; } }
+		public string text { get { return m_Text; } set { m_Text = value; ++m_TextSets; } }
+
+		// Stand-in only: how many times text was set, so the start sees every line a window adds.
+		public int textSets { get { return m_TextSets; } }
 	}
 
 	public class TextAsset : Object
