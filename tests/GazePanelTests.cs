@@ -7,9 +7,9 @@ using Xunit;
 /// </summary>
 public class GazePanelTests
 {
-	static void Near(Color rExpected, Color rActual)
+	static void Near(Color rExpected, Color rActual, float fTolerance = 1e-3f)
 	{
-		Assert.True(Mathf.Abs(rExpected.r - rActual.r) + Mathf.Abs(rExpected.g - rActual.g) + Mathf.Abs(rExpected.b - rActual.b) < 1e-3f, rExpected + " != " + rActual);
+		Assert.True(Mathf.Abs(rExpected.r - rActual.r) + Mathf.Abs(rExpected.g - rActual.g) + Mathf.Abs(rExpected.b - rActual.b) < fTolerance, rExpected + " != " + rActual);
 	}
 
 	static BaseGazePanel Active()
@@ -80,9 +80,7 @@ public class GazePanelTests
 		rExpected.m_Saturation = new Vector2(vOnFace.x, vOnFace.y).magnitude / 0.5f;
 		rExpected.m_Luminosity = rPanel.m_ColorPickerSlider.GetYFromPosition(rPanel.m_CurrentSliderHighlight.transform.position);
 		Assert.InRange(rExpected.m_Luminosity, 0.8, 0.95);
-		Color rColor = PointerScript.m_Instance.GetCurrentColor();
-		Color rWanted = rExpected.ToRGB();
-		Assert.True(Mathf.Abs(rWanted.r - rColor.r) + Mathf.Abs(rWanted.g - rColor.g) + Mathf.Abs(rWanted.b - rColor.b) < 0.03f, rWanted + " != " + rColor);
+		Near(rExpected.ToRGB(), PointerScript.m_Instance.GetCurrentColor(), 0.03f);
 		Vector3 vCentre = rMesh.InverseTransformPoint(rSelector.position);
 		Assert.True(Mathf.Abs(vCentre.x) < 0.8f && Mathf.Abs(vCentre.y) < 0.7f, "selector left the face at " + vCentre);
 	}
