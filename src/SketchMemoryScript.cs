@@ -342,6 +342,14 @@ public class SketchMemoryScript : MonoBehaviour
 			m_ImportedObjects[iObj].m_Dirty = false;
 		}
 
+		// Nothing to draw when the sketch has no stroke with quads: it finishes at once.
+		if (m_ActiveDrawingStroke >= m_ImportedStrokes.Length)
+		{
+			PointerScript.m_Instance.EnablePointerAudio( false , true );
+			SetSceneParameters( 1.0f );
+			return false;
+		}
+
 		int iCurObject = m_ImportedStrokes[m_ActiveDrawingStroke].m_ObjectIndex;
 		Vector3[] vCurVertices = m_ImportedObjects[iCurObject].m_Vertices;
 		Vector3[] vCurNormals = m_ImportedObjects[iCurObject].m_Normals;
@@ -701,7 +709,15 @@ public class SketchMemoryScript : MonoBehaviour
 		}
 		else
 		{
-			m_File = new FileStream( m_AsyncImportFilename , FileMode.Open , FileAccess.Read );
+			// A file that can't be opened leaves m_File null, so the import fails below.
+			try
+			{
+				m_File = new FileStream( m_AsyncImportFilename , FileMode.Open , FileAccess.Read );
+			}
+			catch (Exception)
+			{
+				m_File = null;
+			}
 
 			if (m_File != null)
 			{
@@ -716,7 +732,18 @@ public class SketchMemoryScript : MonoBehaviour
 			return;
 		}
 
-		Thread threadAsyncImport = new Thread( new ThreadStart( AsyncImport ) );
+		// Data that ends early or is malformed throws from a read; that fails the import too.
+		Thread threadAsyncImport = new Thread( () =>
+		{
+			try
+			{
+				AsyncImport();
+			}
+			catch (Exception)
+			{
+				FailAsyncImport();
+			}
+		} );
 		threadAsyncImport.Start();
 	}
 
@@ -786,8 +813,8 @@ public class SketchMemoryScript : MonoBehaviour
 
 	/// <summary>
 	/// Runs on a worker thread, so it touches only the static import data and no Unity objects. The
-	/// main thread polls m_CurrentImportingState. Every failure path goes through FailAsyncImport,
-	/// which closes the streams and sets Failed.
+	/// main thread polls m_CurrentImportingState. Every failure path, a read that throws included,
+	/// goes through FailAsyncImport, which closes the streams and sets Failed.
 	/// </summary>
 	static void AsyncImport()
 	{

@@ -50,7 +50,7 @@ public class SketchTests
 	}
 
 	// A sketch file with one object and one stroke of six zero verts; the counts may overrun it.
-	static string WriteSketch(int iObjects, int iObjectVerts, int iTextureBytes, int iStrokes, int iLights, int iStrokeObject = 0)
+	static string WriteSketch(int iObjects, int iObjectVerts, int iTextureBytes, int iStrokes, int iLights, int iStrokeObject = 0, int iStrokeVerts = 6)
 	{
 		string sPath = Path.GetTempFileName();
 		using (BinaryWriter rWriter = new BinaryWriter(File.Create(sPath)))
@@ -68,8 +68,8 @@ public class SketchTests
 			rWriter.Write(0L);
 			rWriter.Write(iStrokes);
 			rWriter.Write(iStrokeObject);
-			rWriter.Write(6);
-			rWriter.Write(new byte[52 * 6]);
+			rWriter.Write(iStrokeVerts);
+			rWriter.Write(new byte[52 * iStrokeVerts]);
 			rWriter.Write(iLights);
 			rWriter.Write(new byte[61 * 2 + 16 + 16 + 1 + 32]);
 		}
@@ -111,6 +111,19 @@ public class SketchTests
 		Show("NoSuchSketch");
 		Assert.Equal(new[] { "Loading...", "Failed to load." }, Gallery.OutputLines().Skip(Gallery.OutputLines().Length - 2));
 		Assert.Equal(AppState.Standard, Gallery.State);
+
+		// Issue 17: a sketch whose only stroke is empty loads and finishes at once.
+		string sEmpty = Path.Combine(AppContext.BaseDirectory, "Resources", "Sketches", "EmptyStroke.bytes");
+		File.Move(WriteSketch(1, 6, 0, 1, 2, 0, 0), sEmpty, true);
+		try
+		{
+			Show("EmptyStroke");
+		}
+		finally
+		{
+			File.Delete(sEmpty);
+		}
+		Assert.Equal("Loaded!", Gallery.OutputLines().Last());
 	}
 
 	/// <summary>
@@ -201,6 +214,11 @@ public class SketchTests
 		Assert.True(ImportFails(WriteSketch(1, 6, 0, 1000, 2)));
 		Assert.True(ImportFails(WriteSketch(1, 3, 0, 1, 2)));
 		Assert.True(ImportFails(WriteSketch(1, 6, 0, 1, 1000)));
+		// Issue 17: a file that isn't there, and one that ends inside its fog settings.
+		Assert.True(ImportFails(Path.Combine(Path.GetTempPath(), "NoSuchSketch.bytes")));
+		string sTruncated = WriteSketch(1, 6, 0, 1, 2);
+		File.WriteAllBytes(sTruncated, File.ReadAllBytes(sTruncated)[..^20]);
+		Assert.True(ImportFails(sTruncated));
 
 		// Gallery2 shown and rewound, then a sketch that fails among its objects: the next import
 		// must not rewind Gallery2's strokes against the failed sketch's objects.
