@@ -398,13 +398,15 @@ public class BaseGazePanel : MonoBehaviour {
 	{
 		bool bOldActive = m_Active;
 		m_Active = bActive;
-		// When there is no description object, activation also takes the closing branch. The
-		// pointer and activation sound then never follow activation.
-		if(bActive && m_PanelDescriptionObject != null )
+		// Without a description object, activation still shows the pointer and plays the sound.
+		if(bActive)
 		{
 			m_PanelDescriptionState = DescriptionState.Open;
 			m_PanelDescriptionTextSpring.m_DesiredAngle = m_DescriptionOpenAngle;
-			m_PanelDescriptionRenderer.enabled = true;
+			if(m_PanelDescriptionRenderer)
+			{
+				m_PanelDescriptionRenderer.enabled = true;
+			}
 
 			// The pointer and sound follow only a change of state, so repeated calls don't replay
 			// the sound.
@@ -445,9 +447,9 @@ public class BaseGazePanel : MonoBehaviour {
 		int numRows = m_InfoTexts.Length;
 		if(sText != null && !sText.Equals(string.Empty) && numRows > 0)
 		{
-			// A hover sound plays only when the text opens or changes. It then needs an audio
+			// A hover sound plays only when the text opens or changes, and only with an audio
 			// source and at least one clip in m_ItemHoverSounds.
-			if(bPlayAudio && (m_ItemDescriptionState != DescriptionState.Open ||
+			if(bPlayAudio && m_AudioSource && m_ItemHoverSounds.Length > 0 && (m_ItemDescriptionState != DescriptionState.Open ||
 			   !sText.Equals(m_InfoTexts[0].m_TextMesh.text)))
 			{
 				m_AudioSource.PlayOneShot(m_ItemHoverSounds[m_ItemHoverSoundIndex]);

@@ -142,6 +142,23 @@ public class GazePanelTests
 		}
 	}
 
+	/// <summary>Issue 17: a panel with no description object and no hover clips still shows its pointer, sounds and names its category.</summary>
+	[Fact]
+	public void PanelWithoutDescriptionOrHoverClipsStillOpens()
+	{
+		Gallery.Start(true);
+		BrushesPanel rPanel = GalleryScene.m_BrushesPanel;
+		// As InitPanel leaves a panel with no description prefab.
+		typeof(BaseGazePanel).GetField("m_PanelDescriptionObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(rPanel, null);
+		typeof(BaseGazePanel).GetField("m_PanelDescriptionRenderer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(rPanel, null);
+		rPanel.m_ItemHoverSounds = new AudioClip[0];
+		Gallery.Input("turn -35 0\nwait 0.3");
+		Assert.Same(rPanel, Active());
+		Assert.True(Gallery.Private<GameObject>(rPanel, "m_CustomPointer").activeSelf);
+		Assert.Same(rPanel.m_ActivatePanelSound, rPanel.GetComponent<AudioSource>().lastOneShotClip);
+		Assert.Equal("All Brushes", rPanel.m_InfoTexts[0].m_TextMesh.text);
+	}
+
 	/// <summary>Job 3: a panel moved onto another is pushed off it, then both spring back home.</summary>
 	[Fact]
 	public void OverlappingPanelsPushApartAndReturnHome()
