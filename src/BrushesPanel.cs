@@ -415,12 +415,13 @@ public class BrushesPanel : BaseGazePanel
 	}
 
 	/// <summary>
-	/// The row count here is n / columns + 1. Example: 10 brushes in 4 columns give 3 rows.
+	/// The scrollable height is the one UpdateVisibleBrushes lays out. Example: 10 brushes in 4
+	/// columns give 3 rows and a height of 2.5 spacings.
 	/// </summary>
 	private float DistanceToBrushSliderPercent(float fDist)
 	{
-		int iLargestGridHeight = (m_NumTotalBrushesInCurrentCategory / (int)m_BrushButtonGridCount.x) + 1;
-		float fLargestGridHeight = m_BrushButtonSpacing.y * iLargestGridHeight; 
+		int iLargestGridHeight = (m_NumTotalBrushesInCurrentCategory - 1) / (int)m_BrushButtonGridCount.x + 1;
+		float fLargestGridHeight = m_BrushButtonSpacing.y * (iLargestGridHeight - 0.5f); 
 		float fGridHeight = m_BrushButtonGridCount.y * m_BrushButtonSpacing.y;
 		float fVisibleHeight = fLargestGridHeight - fGridHeight; 
 		if (fVisibleHeight > 0.0f)

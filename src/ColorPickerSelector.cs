@@ -189,8 +189,9 @@ public class ColorPickerSelector : MonoBehaviour
 	public Vector3 ClampPositionForHSLColor(Vector3 vPos)
 	{
 		Vector3 vPosition = transform.InverseTransformPoint(vPos);
-		// Returns a local-space point at radius 0.49, just inside the disk edge, in the direction
-		// of vPos.
+		// Returns a local-space point in the disk's plane at radius 0.49, just inside the disk
+		// edge, in the direction of vPos.
+		vPosition.z = 0.0f;
 		vPosition.Normalize();
 		vPosition *= 0.49f;
 

@@ -35,10 +35,9 @@ public class ParticleBrush : BaseBrushScript
       if (m_ParticleSystem != null)
       {
          // The rate is added once per call, so a rate of 0.25 emits one particle every fourth
-         // call. At most one particle is emitted per call, so any rate above 1 keeps growing the
-         // accumulator.
+         // call, and a rate of 2.5 emits two or three particles a call.
          m_AccumulatedParticleRate += m_ParticleRate;
-         if (m_AccumulatedParticleRate >= 1.0f)
+         while (m_AccumulatedParticleRate >= 1.0f)
          {
             // Pressure is clamped into the catalog range before scaling. With base size 0.1 and
             // range (0.2, 1.0), a pressure of 0.05 still gives a size of 0.02.
