@@ -49,7 +49,7 @@ public class SketchTests
 		return aFilters.Sum(rFilter => rFilter.sharedMesh.vertexCount);
 	}
 
-	// A sketch file with one object and one stroke of six zero verts; the counts may overrun it.
+	// A sketch file with one object and one stroke of iStrokeVerts zero verts; the counts may overrun it.
 	static string WriteSketch(int iObjects, int iObjectVerts, int iTextureBytes, int iStrokes, int iLights, int iStrokeObject = 0, int iStrokeVerts = 6)
 	{
 		string sPath = Path.GetTempFileName();
