@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8: the remaining behaviours, in the start's scene where it has them.
+/// Tool buttons, HSL colours, keys, music, camera matrices and the colour-space toggle, in the
+/// start's scene where it has them.
 /// </summary>
 public class BehaviourTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 using AppState = AppStateMachine.AppState;
 
 /// <summary>
-/// Issue 4: the pointer, and painting with each brush class through it.
+/// The pointer, and painting with each brush class through it.
 /// </summary>
 public class BrushTests
 {
@@ -51,7 +51,7 @@ public class BrushTests
 		return rMesh;
 	}
 
-	/// <summary>Pointer job: white after start-up; playing forward while a sketch draws, backward while it rewinds, then silent; on the newest quad.</summary>
+	/// <summary>The pointer is white after start-up; playing forward while a sketch draws, backward while it rewinds, then silent; on the newest quad.</summary>
 	[Fact]
 	public void PointerIsWhitePlaysPlaybackAndFollowsNewestQuad()
 	{

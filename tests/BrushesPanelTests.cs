@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 5: the brushes panel built from the catalog, through the start's scene and input.
+/// The brushes panel built from the catalog, through the start's scene and input.
 /// </summary>
 public class BrushesPanelTests
 {
@@ -36,7 +36,7 @@ public class BrushesPanelTests
 		Gallery.Input(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}\nwait 0.034", vOffset.x * 100.0f, vOffset.y * 100.0f));
 	}
 
-	/// <summary>Panel job: built at start-up with the first brush; names shown; hover preview; icon click and slider drag pick categories; a press picks a brush.</summary>
+	/// <summary>The panel is built at start-up with the first brush; names shown; hover preview; icon click and slider drag pick categories; a press picks a brush.</summary>
 	[Fact]
 	public void PanelPicksCategoriesAndBrushes()
 	{
@@ -149,7 +149,7 @@ public class BrushesPanelTests
 		Assert.Empty(Lit());
 		Assert.Equal("Paper", Text(1));
 	}
-	/// <summary>Issue 11: a category with fewer brushes than the grid's buttons reopens after a glance away; the pointer keeps its brush.</summary>
+	/// <summary>A category with fewer brushes than the grid's buttons reopens after a glance away; the pointer keeps its brush.</summary>
 	[Fact]
 	public void ShortCategoryReopensAfterGlanceAway()
 	{

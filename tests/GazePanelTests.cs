@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: the gaze panels in the controls, through the start's scene and input.
+/// The gaze panels in the controls, through the start's scene and input.
 /// </summary>
 public class GazePanelTests
 {
@@ -61,7 +61,7 @@ public class GazePanelTests
 		Assert.True(Gallery.Private<Renderer>(rPanel, "m_PanelDescriptionRenderer").enabled);
 	}
 
-	/// <summary>Issue 12: after the slider moves, a pick reads the colour under the pointer at the slider's luminosity, and the selector stays within the panel's face.</summary>
+	/// <summary>After the slider moves, a pick reads the colour under the pointer at the slider's luminosity, and the selector stays within the panel's face.</summary>
 	[Fact]
 	public void PickAfterSliderMoveReadsColourUnderPointer()
 	{
@@ -142,7 +142,7 @@ public class GazePanelTests
 		}
 	}
 
-	/// <summary>Issue 17: a panel with no description object and no hover clips still shows its pointer, sounds and names its category.</summary>
+	/// <summary>A panel with no description object and no hover clips still shows its pointer, sounds and names its category.</summary>
 	[Fact]
 	public void PanelWithoutDescriptionOrHoverClipsStillOpens()
 	{

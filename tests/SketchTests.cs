@@ -85,7 +85,7 @@ public class SketchTests
 	}
 
 	/// <summary>
-	/// Issue 3 job 2: a requested sketch rewinds what is shown, prints "Loading...", draws and
+	/// A requested sketch rewinds what is shown, prints "Loading...", draws and
 	/// prints "Loaded!" with the special sound; a missing one prints "Failed to load.".
 	/// </summary>
 	[Fact]
@@ -112,7 +112,7 @@ public class SketchTests
 		Assert.Equal(new[] { "Loading...", "Failed to load." }, Gallery.OutputLines().Skip(Gallery.OutputLines().Length - 2));
 		Assert.Equal(AppState.Standard, Gallery.State);
 
-		// Issue 17: a sketch whose only stroke is empty loads and finishes at once.
+		// A sketch whose only stroke is empty loads and finishes at once.
 		string sEmpty = Path.Combine(AppContext.BaseDirectory, "Resources", "Sketches", "EmptyStroke.bytes");
 		File.Move(WriteSketch(1, 6, 0, 1, 2, 0, 0), sEmpty, true);
 		try
@@ -127,7 +127,7 @@ public class SketchTests
 	}
 
 	/// <summary>
-	/// Issue 3 job 3: meshes, materials and textures; quads placed over time at the draw speed with
+	/// Meshes, materials and textures; quads placed over time at the draw speed with
 	/// the pointer on the newest; lights, background, ambient and fog from the sketch; the canvas at
 	/// its origin; rewinding removes the quads back to front and blends to black.
 	/// </summary>
@@ -195,7 +195,7 @@ public class SketchTests
 	}
 
 	/// <summary>
-	/// Issue 3 errors: a missing resource and counts that overrun the data fail the import; a
+	/// A missing resource and counts that overrun the data fail the import; a
 	/// well-formed file imports; after a failure the next gallery import still loads.
 	/// </summary>
 	[Fact]
@@ -214,7 +214,7 @@ public class SketchTests
 		Assert.True(ImportFails(WriteSketch(1, 6, 0, 1000, 2)));
 		Assert.True(ImportFails(WriteSketch(1, 3, 0, 1, 2)));
 		Assert.True(ImportFails(WriteSketch(1, 6, 0, 1, 1000)));
-		// Issue 17: a file that isn't there, and one that ends inside its fog settings.
+		// A file that isn't there, and one that ends inside its fog settings.
 		Assert.True(ImportFails(Path.Combine(Path.GetTempPath(), "NoSuchSketch.bytes")));
 		string sTruncated = WriteSketch(1, 6, 0, 1, 2);
 		File.WriteAllBytes(sTruncated, File.ReadAllBytes(sTruncated)[..^20]);
@@ -229,7 +229,7 @@ public class SketchTests
 		{
 			Show("Gallery1");
 			Assert.Equal("Loaded!", Gallery.OutputLines().Last());
-			// Issue 13: a sketch that fails inside its strokes, at an object index out of range.
+			// A sketch that fails inside its strokes, at an object index out of range.
 			Assert.True(ImportFails(WriteSketch(1, 6, 0, 1, 2, 5)));
 			Show("Gallery2");
 			Assert.Equal("Loaded!", Gallery.OutputLines().Last());
@@ -246,7 +246,7 @@ public class SketchTests
 	}
 
 	/// <summary>
-	/// Issue 13: the intro's playback keeps the pointer: it stays on the newest quad on every drawing
+	/// The intro's playback keeps the pointer: it stays on the newest quad on every drawing
 	/// frame, and a trigger held through the intro paints nothing.
 	/// </summary>
 	[Fact]
@@ -274,7 +274,7 @@ public class SketchTests
 	}
 
 	/// <summary>
-	/// Issue 3 errors: Gallery2's guide object, on the do-not-render list, gets an empty mesh while
+	/// Gallery2's guide object, on the do-not-render list, gets an empty mesh while
 	/// the others are whole and rewind; its origin places the canvas, and Gallery1, with none, puts
 	/// it back home.
 	/// </summary>
@@ -301,7 +301,7 @@ public class SketchTests
 	}
 
 	/// <summary>
-	/// Issue 3 errors: a long sketch at a low speed is sped up to finish within about the cap.
+	/// A long sketch at a low speed is sped up to finish within about the cap.
 	/// </summary>
 	[Fact]
 	public void DrawTimeIsCapped()

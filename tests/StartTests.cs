@@ -28,7 +28,7 @@ public class StartTests
 	}
 
 	/// <summary>
-	/// Issue 7: with no input the start runs the intro, then auto-play shows the first gallery sketch.
+	/// With no input the start runs the intro, then auto-play shows the first gallery sketch.
 	/// </summary>
 	[Fact]
 	public void NoInputRunsIntroAndAutoPlay()
@@ -46,7 +46,7 @@ public class StartTests
 	}
 
 	/// <summary>
-	/// Issue 7: the README's input picks a colour and paints a stroke with it under the canvas.
+	/// The README's input picks a colour and paints a stroke with it under the canvas.
 	/// </summary>
 	[Fact]
 	public void PaintInputPaintsStrokeInPickedColour()
@@ -62,7 +62,7 @@ public class StartTests
 	}
 
 	/// <summary>
-	/// Issue 3 job 1: fade-in, a silent two-line banner, each intro sketch loaded, drawn at its
+	/// Fade-in, a silent two-line banner, each intro sketch loaded, drawn at its
 	/// speed, paused and rewound, then Standard with auto-play on and the pointer white.
 	/// </summary>
 	[Fact]
@@ -122,7 +122,7 @@ public class StartTests
 	}
 
 	/// <summary>
-	/// Issue 3 job 1: m_SkipIntro goes straight to Standard, with no banner and no intro sketch.
+	/// m_SkipIntro goes straight to Standard, with no banner and no intro sketch.
 	/// </summary>
 	[Fact]
 	public void SkipIntroGoesStraightToStandard()
