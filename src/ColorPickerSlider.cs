@@ -15,7 +15,7 @@ public class ColorPickerSlider : MonoBehaviour
 
 	Texture2D m_RGBColorTexture;
 	Texture2D m_HSLColorTexture;
-	Color[] m_RBGColors;
+	Color[] m_RGBColors;
 	Color[] m_HSLColors;
 
 	void Awake()
@@ -23,7 +23,7 @@ public class ColorPickerSlider : MonoBehaviour
 		m_Width = 512;
 		m_Height = 512;
 
-		m_RBGColors = new Color[m_Width * m_Height];
+		m_RGBColors = new Color[m_Width * m_Height];
 		m_HSLColors = new Color[m_Width * m_Height];
 
 		m_RGBColorTexture = new Texture2D(m_Width, m_Height, TextureFormat.ARGB32, false);
@@ -86,11 +86,11 @@ public class ColorPickerSlider : MonoBehaviour
 
 				rPreColor.a = 1.0f;
 
-				m_RBGColors[iIdx] = rPreColor;
+				m_RGBColors[iIdx] = rPreColor;
 			}
 		}
 
-		m_RGBColorTexture.SetPixels(m_RBGColors);
+		m_RGBColorTexture.SetPixels(m_RGBColors);
 		m_RGBColorTexture.Apply();
 
 		// The HSL gradient starts around blue, as the selector's RGB square does.
@@ -158,7 +158,7 @@ public class ColorPickerSlider : MonoBehaviour
 		int iYPosition = Mathf.Clamp((int)(fYRatio * m_Height), 0, m_Height - 1);
 		int iIdx = iYPosition * m_Width;
 
-		return m_RBGColors[iIdx];
+		return m_RGBColors[iIdx];
 	}
 
 	public Color GetRGBColorFromPosition(Vector3 vPos)
