@@ -237,11 +237,9 @@ public class AppStateMachine : MonoBehaviour
 
 	void SwitchState()
 	{
-		AppState oCurrentState = m_CurrentAppState;
-
 		// Leaving FadeFromBlack starts the fade, whether the next state is Init or, with
 		// m_SkipIntro, Standard.
-		switch(oCurrentState)
+		switch(m_CurrentAppState)
 		{
 		case AppState.FadeFromBlack:
 			SketchControlsScript.m_Instance.StartFadeFromInit();

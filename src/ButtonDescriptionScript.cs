@@ -28,7 +28,7 @@ public class ButtonDescriptionScript : MonoBehaviour
 
 		Vector3 vParentScale = m_ButtonDescription.transform.localScale;
 		Vector3 vScale = m_ButtonDescriptionBG.localScale;
-		vScale.x = ((float)iMaxLength * m_CharacterWidth * vParentScale.x);
+		vScale.x = iMaxLength * m_CharacterWidth * vParentScale.x;
 		m_ButtonDescriptionBG.localScale = vScale;
 
 		Vector3 vPos = m_ButtonDescriptionBG.localPosition;

@@ -16,9 +16,7 @@ public class CanvasMusicController : MonoBehaviour
 		{
 			// Moves a fixed step per physics tick. Children past z -5 jump back by 25 to loop.
 			child.position = child.position + new Vector3(0, 0, -m_Speed);
-			Vector3 position = child.position;
-
-			if (position.z < -5f)
+			if (child.position.z < -5f)
 			{
 				child.position = child.position + new Vector3(0, 0, 25);
 			}

@@ -65,12 +65,12 @@ public class ColorPickerSelector : MonoBehaviour
 		{
 			// For example, with base blue, column 128 gets a colour halfway from white to blue;
 			// row 0 of that column is black and higher rows approach that colour.
-			fXRatio = (float)iX / (float)m_Width;
+			fXRatio = (float)iX / m_Width;
 			rTempColor = Color.Lerp(Color.white, rColor, fXRatio);
 
 			for(int iY = 0 ; iY < m_Height; iY++)
 			{
-				fYRatio = (float)iY / (float)m_Height;
+				fYRatio = (float)iY / m_Height;
 
 				int iIdx = iY * m_Width + iX;
 				m_RGBColors[iIdx] = Color.Lerp(Color.black, rTempColor, fYRatio);
@@ -89,11 +89,11 @@ public class ColorPickerSelector : MonoBehaviour
 
 		for(int iX = 0; iX < m_Width; iX++)
 		{
-			float fX = (float)iX / (float)m_Width;
+			float fX = (float)iX / m_Width;
 			for(int iY = 0; iY < m_Height; iY++)
 			{
 				int iIdx = iY * m_Width + iX;
-				float fY = (float)iY / (float)m_Height;
+				float fY = (float)iY / m_Height;
 
 				vCenterToPoint.x = fX - 0.5f;
 				vCenterToPoint.y = fY - 0.5f;

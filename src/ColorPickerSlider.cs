@@ -40,7 +40,7 @@ public class ColorPickerSlider : MonoBehaviour
 				int iIdx = iY * m_Width + iX;
 
 				// Every column gets the same colour, so only y matters.
-				float fYPosition = (float)iY / (float)m_Height;
+				float fYPosition = (float)iY / m_Height;
 
 				// Creation logic from: http://www.lighthouse3d.com/opengl/glsl/index.php?octree6b5
 				float fInterval = 1.0f / 6.0f;
@@ -114,7 +114,7 @@ public class ColorPickerSlider : MonoBehaviour
 	{
 		for(int i = 0; i < m_Height; i++)
 		{
-			float fYRatio = (float)i / (float)m_Height;
+			float fYRatio = (float)i / m_Height;
 
 			// The color for this texture coordinate.
 			Color rTempColor = Color.white;
