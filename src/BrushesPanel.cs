@@ -361,7 +361,7 @@ public class BrushesPanel : BaseGazePanel
 				fDistanceAway = (vPos.x - fCenterLeftExtent);
 				float fPercentAway = fDistanceAway / fRadiusOffset;
 				float fRollAngle = -m_BrushButtonMaxRollAngle * fPercentAway;
-				float fRadRollAngle = (Mathf.PI / 180.0f) * fRollAngle;
+				float fRadRollAngle = Mathf.Deg2Rad * fRollAngle;
 				Quaternion qCycleRotation = Quaternion.Euler(0.0f, fRollAngle, 0.0f);
 				rNewRotation = rBaseRotation * qCycleRotation;
 
@@ -373,7 +373,7 @@ public class BrushesPanel : BaseGazePanel
 				fDistanceAway = (vPos.x - fCenterRightExtent);
 				float fPercentAway = fDistanceAway / fRadiusOffset;
 				float fRollAngle = -m_BrushButtonMaxRollAngle * fPercentAway;
-				float fRadRollAngle = (Mathf.PI / 180.0f) * fRollAngle;
+				float fRadRollAngle = Mathf.Deg2Rad * fRollAngle;
 				Quaternion qCycleRotation = Quaternion.Euler(0.0f, fRollAngle, 0.0f);
 				rNewRotation = rBaseRotation * qCycleRotation;
 
@@ -503,7 +503,7 @@ public class BrushesPanel : BaseGazePanel
 				fDistanceAway = (vPos.y - m_BrushButtonOffset.y);
 				float fPercentAway = fDistanceAway / fRadiusOffset;
 				float fRollAngle = m_BrushButtonMaxRollAngle * fPercentAway;
-				float fRadRollAngle = (Mathf.PI / 180.0f) * fRollAngle;
+				float fRadRollAngle = Mathf.Deg2Rad * fRollAngle;
 				Quaternion qCycleRotation = Quaternion.Euler(fRollAngle, 0.0f, 0.0f);
 				rNewRotation = rBaseRotation * qCycleRotation;
 
@@ -515,7 +515,7 @@ public class BrushesPanel : BaseGazePanel
 				fDistanceAway = (vPos.y - fBottomBoundary);
 				float fPercentAway = fDistanceAway / fRadiusOffset;
 				float fRollAngle = m_BrushButtonMaxRollAngle * fPercentAway;
-				float fRadRollAngle = (Mathf.PI / 180.0f) * fRollAngle;
+				float fRadRollAngle = Mathf.Deg2Rad * fRollAngle;
 				Quaternion qCycleRotation = Quaternion.Euler(fRollAngle, 0.0f, 0.0f);
 				rNewRotation = rBaseRotation * qCycleRotation;
 
