@@ -513,14 +513,14 @@ public class BaseGazePanel : MonoBehaviour {
 			if(m_CustomPointer != null && m_CustomPointerInputPrefab != null)
 			{
 				Vector3 vPointerWorldPos = m_CustomPointer.transform.position;
-				Quaternion vPointerWorldRot = m_CustomPointer.transform.rotation;
+				Quaternion qPointerWorldRot = m_CustomPointer.transform.rotation;
 
 				if(m_CustomPointer.transform.childCount > 0)
 				{
 					vPointerWorldPos = m_CustomPointer.transform.GetChild(0).position;
-					vPointerWorldRot = m_CustomPointer.transform.GetChild(0).rotation;
+					qPointerWorldRot = m_CustomPointer.transform.GetChild(0).rotation;
 				}
-				Instantiate(m_CustomPointerInputPrefab, vPointerWorldPos, vPointerWorldRot);
+				Instantiate(m_CustomPointerInputPrefab, vPointerWorldPos, qPointerWorldRot);
 			}
 		}
 		if(m_CustomPointer != null)

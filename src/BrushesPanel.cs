@@ -338,7 +338,7 @@ public class BrushesPanel : BaseGazePanel
 			//Only update the texture if we HAVE to, since this is quite slow
 			if (m_CategoryIcons[i].m_CurrentCategoryIndex != iCategoryIndex || bForceTextures)
 			{
-				if (iCategoryIndex == -1) //Special case for the first icon in the eazay/all category
+				if (iCategoryIndex == -1) //Special case for the first icon, the All Brushes category
 				{
 					m_CategoryIcons[i].m_ButtonScript.SetButtonTexture(ref m_AllBrushesIcon);
 					m_CategoryIcons[i].m_ButtonScript.m_ButtonDescription = "All Brushes";
@@ -743,9 +743,9 @@ public class BrushesPanel : BaseGazePanel
 					{
 						if (Input.GetMouseButton(0))
 						{
-							Vector3 vLocalPosition = rHit.point;
+							Vector3 vHitPosition = rHit.point;
 							BaseToolSlider rSlider = m_Sliders[i];
-							SelectAndPositionSlider(ref rSlider, ref vLocalPosition);
+							SelectAndPositionSlider(ref rSlider, ref vHitPosition);
 						}
 						return;
 					}
@@ -756,9 +756,9 @@ public class BrushesPanel : BaseGazePanel
 					{
 						if (m_Collider.Raycast(rCursorRay, out rHit, 100.0f))
 						{
-							Vector3 vLocalPosition = rHit.point;
+							Vector3 vHitPosition = rHit.point;
 							BaseToolSlider rSlider = m_Sliders[i];
-							SelectAndPositionSlider(ref rSlider, ref vLocalPosition);
+							SelectAndPositionSlider(ref rSlider, ref vHitPosition);
 							return;
 						}
 					}
