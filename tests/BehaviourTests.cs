@@ -57,7 +57,7 @@ public class BehaviourTests
 		Assert.Equal("5ca1ab1e-0000-4000-8000-000000000002", PointerScript.m_Instance.GetCurrentBrushGuid());
 	}
 
-	/// <summary>Branch: a press counts only from hover, not from untouched nor again while clicked.</summary>
+	/// <summary>A press counts only from hover, not from untouched nor again while clicked.</summary>
 	[Fact]
 	public void ToolButtonPressNeedsHover()
 	{
@@ -72,7 +72,7 @@ public class BehaviourTests
 		Assert.False(rButton.ButtonPressed());
 	}
 
-	/// <summary>Branch: a description reactivated while fading back resumes from its current z scale.</summary>
+	/// <summary>A description reactivated while fading back resumes from its current z scale.</summary>
 	[Fact]
 	public void ToolDescriptionResumesMidFade()
 	{
@@ -107,7 +107,7 @@ public class BehaviourTests
 		}
 	}
 
-	/// <summary>Branches: grey has no saturation, a red-dominant negative hue wraps, luminosity above 0.5.</summary>
+	/// <summary>Grey has no saturation, a red-dominant negative hue wraps, luminosity above 0.5.</summary>
 	[Fact]
 	public void HslEdgeCases()
 	{

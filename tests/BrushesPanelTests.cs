@@ -85,7 +85,7 @@ public class BrushesPanelTests
 		Assert.Equal(new[] { 2 }, Lit());
 	}
 
-	/// <summary>Rules: All Brushes counts every category; the grid's slider shows only when a category holds more than the 3x2 grid.</summary>
+	/// <summary>All Brushes counts every category; the grid's slider shows only when a category holds more than the 3x2 grid.</summary>
 	[Fact]
 	public void AllBrushesCountsEveryCategoryAndSliderShowsPastFullGrid()
 	{
@@ -117,7 +117,7 @@ public class BrushesPanelTests
 		Assert.False(rButtonSlider.m_Active);
 	}
 
-	/// <summary>Rule: the wheel scrolls the grid, its slider value clamped to 0..1.</summary>
+	/// <summary>The wheel scrolls the grid, its slider value clamped to 0..1.</summary>
 	[Fact]
 	public void WheelScrollClampsSliderValue()
 	{
@@ -133,7 +133,7 @@ public class BrushesPanelTests
 		Assert.Equal("Ink", Buttons()[0].m_ButtonScript.m_ButtonDescription);
 	}
 
-	/// <summary>Rule: activating the panel highlights and names the pointer's brush when a button holds it, else keeps the name.</summary>
+	/// <summary>Activating the panel highlights and names the pointer's brush when a button holds it, else keeps the name.</summary>
 	[Fact]
 	public void SetActiveFindsPointersBrush()
 	{

@@ -178,7 +178,7 @@ public class GazePanelTests
 		Assert.True(Vector3.Distance(rBrushes.position, vBrushesHome) < 0.01f);
 	}
 
-	/// <summary>Rule: the pointer offset stops at the bounds while m_ClampToBounds is set, and not otherwise.</summary>
+	/// <summary>The pointer offset stops at the bounds while m_ClampToBounds is set, and not otherwise.</summary>
 	[Fact]
 	public void PointerOffsetClampedToBounds()
 	{
@@ -194,7 +194,7 @@ public class GazePanelTests
 		Assert.Equal(vBounds.x + 1.0f, Gallery.Private<Vector3>(rPanel, "m_PointerOffset").x, 4);
 	}
 
-	/// <summary>Rule: a colour highlight off the HSL disk is pulled in to radius 0.49 in its direction and reads an opaque colour.</summary>
+	/// <summary>A colour highlight off the HSL disk is pulled in to radius 0.49 in its direction and reads an opaque colour.</summary>
 	[Fact]
 	public void HslHighlightOffDiskClampedInside()
 	{
@@ -214,7 +214,7 @@ public class GazePanelTests
 		Near(rColor, PointerScript.m_Instance.GetCurrentColor());
 	}
 
-	/// <summary>Rule: holding the button over the mode toggle flips the mode once; a new press flips it back.</summary>
+	/// <summary>Holding the button over the mode toggle flips the mode once; a new press flips it back.</summary>
 	[Fact]
 	public void ModeToggleFiresOncePerPress()
 	{
@@ -230,7 +230,7 @@ public class GazePanelTests
 		Assert.False(Gallery.Private<bool>(rPanel, "m_RGB"));
 	}
 
-	/// <summary>Rule: depenetration changes only this panel's velocity, along the line between the centres.</summary>
+	/// <summary>Depenetration changes only this panel's velocity, along the line between the centres.</summary>
 	[Fact]
 	public void DepenetrationPushesAlongCentres()
 	{
